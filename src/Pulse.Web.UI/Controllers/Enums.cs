@@ -1,0 +1,18 @@
+using System.Web;
+
+namespace Pulse.Web.UI.Controllers {
+	public enum StatusEntryMode {
+		None,
+		Basic,
+		Full
+	}
+
+	public enum ActivityView {
+		Timeline,
+		Personal,
+		TopNews,
+		Mentions,
+		Author,
+		ReadLater
+	}
+}

@@ -1,0 +1,8 @@
+using System.Web;
+
+namespace Pulse.Web.UI {
+	public enum FederationPassiveOperation {
+		Login,
+		Register
+	}
+}

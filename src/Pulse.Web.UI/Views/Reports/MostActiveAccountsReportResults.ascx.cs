@@ -1,0 +1,15 @@
+using System;
+using Pulse;
+using Pulse.Backend;
+using Pulse.Backend.Entities;
+using Pulse.Utilities;
+using Pulse.Web.UI;
+using Pulse.Web.UI.Entities;
+
+namespace Pulse.Web.UI.Views.Reports {
+	public partial class MostActiveAccountsReportResults : System.Web.UI.UserControl {
+		protected void Page_Load( object sender, EventArgs e ) {
+
+		}
+	}
+}

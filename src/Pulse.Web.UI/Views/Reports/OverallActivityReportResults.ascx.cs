@@ -1,0 +1,12 @@
+using System;
+using Pulse;
+using Pulse.Backend;
+using System.Web.UI.DataVisualization.Charting;
+
+namespace Pulse.Web.UI.Views.Reports {
+	public partial class OverallActivityReportResults : System.Web.UI.UserControl {
+
+		protected void Page_Load( object sender, EventArgs e ) {
+		}
+	}
+}

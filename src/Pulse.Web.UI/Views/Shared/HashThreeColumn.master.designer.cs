@@ -1,0 +1,9 @@
+namespace Pulse.Web.UI.Views.Shared {
+	public partial class HashThreeColumn {
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder SubHeadingContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder TopContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder LeftContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder MainContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder RightContent;
+	}
+}

@@ -1,0 +1,11 @@
+namespace Pulse.Web.UI.Views.Shared {
+	public partial class TwoColumn {
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder TitleContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder HeadingContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder HeadingNavigationContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder SubHeadingContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder TopContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder LeftContent;
+		protected global::System.Web.UI.WebControls.ContentPlaceHolder RightContent;
+	}
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+using System.IdentityModel.Selectors;
+using System.Web.UI;
+using Microsoft.IdentityModel.Claims;
+using Microsoft.IdentityModel.Tokens.SAML11;
+using Microsoft.IdentityModel.Protocols.WSTrust;
+using System.ServiceModel.Security.Tokens;
+
+namespace Pulse.Web.UI.Controllers
+{
+	public class Authorization : Controller
+	{
+		public ActionResult Index()
+		{
+			return View();
+		}
+
+		[AcceptVerbs(HttpVerbs.Get | HttpVerbs.Post)]
+		public ActionResult Authorize()
+		{
+			if (Request.HttpMethod == "GET")
+			{
+				var view = View();
+
+				var clientId = Request["client_id"];
+				var state = Request["state"];
+				var redirectUri = Request["redirect_uri"];
+				var scope = Request["scope"];
+
+				return view;
+			}
+			else
+			{
+				string AccessToken = "";
+
+				var state = Request["state"];
+				
+				return Redirect(Request["redirect_uri"] + "#access_token=" + HttpUtility.UrlEncode(AccessToken) + "&state=" + state);
+			}
+		}
+	}
+}
