@@ -420,7 +420,7 @@ namespace Pulse.Web.UI.Controllers {
 			if (Request["authentication-provider-id"] != null)
 				authenticationProviderId = new Guid(Request["authentication-provider-id"]);
 
-			foreach (AuthenticationProviderDescription authProvider in PulseConfiguration.Current.GetSettings().AuthenticationProviders) {
+			foreach (Pulse.AuthenticationProviderDescription authProvider in PulseConfiguration.Current.GetSettings().AuthenticationProviders) {
 				if (authProvider.Id == authenticationProviderId || authenticationProviderId == DatabaseConstants.AuthenticationProviders.Any) {
 					if (authProvider is DirectAuthenticationProviderDescription) {
 						var authValidatorProvider = ((DirectAuthenticationProviderDescription)authProvider).CreateValidator(Backend.Current.Database) as IUserNamePasswordValidator;

@@ -4,7 +4,8 @@ namespace Pulse.Web.UI.Controllers {
 	public enum StatusEntryMode {
 		None,
 		Basic,
-		Full
+		Full,
+		CommentOnly
 	}
 
 	public enum ActivityView {
@@ -13,6 +14,7 @@ namespace Pulse.Web.UI.Controllers {
 		TopNews,
 		Mentions,
 		Author,
-		ReadLater
+		ReadLater,
+		PublicTimeline
 	}
 }

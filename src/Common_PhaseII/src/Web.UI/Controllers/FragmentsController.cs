@@ -1462,7 +1462,7 @@ namespace Pulse.Web.UI.Controllers
             IFeed feed;
             AccessLevel feedPermissions;
             Utility.ResolveFeed(streamId, out feed, out feedPermissions,
-                                onAccessDenied: () => { ViewData["CanView"] = false; });
+                                onForbidden: () => { ViewData["CanView"] = false; });
 
             if (PulseContext.Current.SecurityContext.Is(feed))
             {

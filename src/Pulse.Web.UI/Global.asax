@@ -1,0 +1,1 @@
+<%@ Application Inherits="Pulse.Web.UI.MvcApplication" Language="C#" %>

@@ -1,0 +1,410 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Nordetra;
+using Nordetra.Security;
+using Pulse.Backend;
+using Pulse.Data;
+
+namespace Pulse
+{
+    public class PulseLicenseManager
+    {
+        public PulseLicenseManager(SettingsService settings)
+        {
+            Settings = settings;
+        }
+
+        public SettingsService Settings { get; private set; }
+
+    }
+
+    public class AuthenticationProviderDescription
+    {
+        public Guid Id { get; set; }
+    }
+
+    public class FederatedAuthenticationProviderDescription : AuthenticationProviderDescription
+    {
+        public string IssuerUrl { get; set; }
+        public string IssuerName { get; set; }
+        public string IssuerCertThumbprint { get; set; }
+        public string PulseAuthenticationClaim { get; set; }
+    }
+
+    public class DirectAuthenticationProviderDescription : AuthenticationProviderDescription
+    {
+        public object CreateValidator(Database database) { throw new NotImplementedException(); }
+    }
+
+    public class BuiltinAuthenticationProviderDescription : DirectAuthenticationProviderDescription
+    {
+    }
+
+    public class OpenIdAuthenticationProviderDescription : AuthenticationProviderDescription
+    {
+        public OpenIdRedirector GetRedirector() { throw new NotImplementedException(); }
+    }
+
+    public interface IUserNamePasswordValidator
+    {
+        bool IsValid(string userName, string password, out string claim);
+    }
+
+    public class PasswordResetToken
+    {
+        public static PasswordResetToken CreateFromTicket(string ticket, Settings settings) { throw new NotImplementedException(); }
+        public bool Expired { get; set; }
+        public string UserName { get; set; }
+    }
+
+    public class NotFoundPulseException : Exception
+    {
+    }
+
+    public class AccessDeniedPulseException : Exception
+    {
+    }
+
+    public class ValidationPulseException : Exception
+    {
+        public ValidationPulseException(string message)
+            : base(message)
+        {
+        }
+
+    }
+
+    public enum AccessLevel
+    {
+        Administer,
+        Write,
+        Publish,
+        Contribute,
+        View,
+        Read,
+        NoAccess,
+    }
+
+    public interface IHasFeed
+    {
+        Guid FeedId { get; }
+    }
+
+    public interface IFeed
+    {
+        Guid FeedId { get; }
+        Guid EntityTypeId { get; }
+        string Name { get; }
+        string Url { get; }
+    }
+
+    public interface IFeedFilter
+    {
+        Guid FeedId { get; }
+        Guid FeedFilterId { get; }
+    }
+
+    public class Account : IHasFeed, ISecurityPrincipal
+    {
+        public Guid Id { get; set; }
+        public Guid FeedId { get; set; }
+        public string DisplayName { get; set; }
+        public bool Disabled { get; set; }
+        public string EmailAddress { get; set; }
+    }
+
+    public class UserAccount : Account
+    {
+        public string DefaultLanguage { get; set; }
+    }
+
+    public class SystemAccount : Account
+    {
+        public bool RequireSigning { get; set; }
+    }
+
+    public class Group : ISecurityPrincipal
+    {
+        public Guid Id { get; set; }
+        public bool CanViewPublicContent { get; set; }
+    }
+
+    public class PageSummary : IHasFeed
+    {
+        public Guid Id { get; set; }
+        public Guid FeedId { get; set; }
+        public string Name { get; set; }
+        public bool IsBrowsable { get; set; }
+        public string EmailAddress { get; set; }
+        public int? Followers { get; set; }
+        public int? Updates { get; set; }
+    }
+
+    public class Page : PageSummary
+    {
+    }
+
+    public class ListSummary : IHasFeed
+    {
+        public Guid Id { get; set; }
+        public Guid FeedId { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class ListDetail : ListSummary
+    {
+        public List<IFeedFilter> Feeds { get; set; }
+        public List<string> Searches { get; set; }
+    }
+
+    public enum FeedViewType
+    {
+        Personal,
+    }
+
+    public class FeedViewSummary
+    {
+        public Guid Id { get; set; }
+        public string Name { get; set; }
+        public FeedViewType Type { get; set; }
+    }
+
+    public enum FeedType
+    {
+        Primary,
+        ReadLater,
+    }
+
+    public class EntityType
+    {
+        public Guid Id { get; set; }
+        public Guid? OwnerAppId { get; set; }
+    }
+
+    public class DomainSecurity
+    {
+        public Guid? DomainSecurityProviderId { get; set; }
+    }
+
+    public class Conversation
+    {
+        public Guid Id { get; set; }
+        public int UnreadMessages { get; set; }
+    }
+
+    public class SearchSubscription
+    {
+        public SearchSubscription(Guid id, string phrase)
+        {
+            Id = id;
+            Phrase = phrase;
+        }
+
+        public Guid Id { get; private set; }
+        public string Phrase { get; private set; }
+
+    }
+
+    public class FollowerStats
+    {
+        public int Updates { get; set; }
+        public int Followers { get; set; }
+        public int Following { get; set; }
+    }
+
+    public class PageFollowerStats : FollowerStats
+    {
+        public PageFollowerStats(int updates, int followers, int following)
+        {
+            Updates = updates;
+            Followers = followers;
+            Following = following;
+        }
+
+    }
+
+    public class ListFollowerStats : FollowerStats
+    {
+    }
+
+    public class File
+    {
+        public string FileName { get; set; }
+    }
+
+    public class LinkedFile : File
+    {
+        public string Url { get; set; }
+    }
+
+    public class DataFile : File
+    {
+    }
+
+    public enum ActivityFilter
+    {
+        None,
+        All,
+        Images,
+        Files,
+        Tasks,
+    }
+
+    public enum ActivityOrder
+    {
+        RecentActivities,
+        DueDate,
+    }
+
+    public enum TaskFilter
+    {
+        MyTasks,
+    }
+
+    public enum QuestionsActivityView
+    {
+        New,
+    }
+
+    public enum AccountRelatedActivities
+    {
+        FollowAccount,
+    }
+
+    public enum PageRelatedActivities
+    {
+        FollowPage,
+    }
+
+    public enum ListRelatedActivities
+    {
+        FollowList,
+    }
+
+    public enum EntityListViewType
+    {
+        New,
+    }
+
+    public enum NotificationFilter
+    {
+        All,
+    }
+
+    public class Activity
+    {
+        public IHasFeed To { get; set; }
+        public Account PostedBy { get; set; }
+        public DateTime PostedUtc { get; set; }
+    }
+
+    public class TopLevelActivity : Activity
+    {
+        public string Text { get; set; }
+        public int TotalLikes { get; set; }
+        public int TotalComments { get; set; }
+    }
+
+    public class ShareFileActivity : TopLevelActivity
+    {
+        public Guid FileId { get; set; }
+        public string FileName { get; set; }
+    }
+
+    public class ShareLinkActivity : TopLevelActivity
+    {
+        public string LinkUrl { get; set; }
+    }
+
+    public class QuestionActivity : TopLevelActivity
+    {
+    }
+
+    public class TaskActivity : TopLevelActivity
+    {
+    }
+
+    public class CommentActivity : Activity
+    {
+    }
+
+    public class AnswerActivity : Activity
+    {
+    }
+
+    public class AccountRelatedActivity : Activity
+    {
+        public AccountRelatedActivities AccountRelatedActivityType { get; set; }
+        public Account ReferencedAccount { get; set; }
+        public Guid? ReferencedFeedId { get; set; }
+    }
+
+    public class PageRelatedActivity : Activity
+    {
+        public PageRelatedActivities PageRelatedActivityType { get; set; }
+        public PageSummary ReferencedPage { get; set; }
+    }
+
+    public class ListRelatedActivity : Activity
+    {
+        public ListRelatedActivities ListRelatedActivityType { get; set; }
+        public ListSummary ReferencedList { get; set; }
+    }
+
+    public class ActivitySet
+    {
+        public List<Activity> Activities { get; set; }
+    }
+
+    public class NotificationSet
+    {
+    }
+
+    public enum ReportPeriod
+    {
+        Day,
+        Week,
+        Month,
+    }
+
+    public class UserCountStatistic
+    {
+        public DateTime Period { get; set; }
+        public int Count { get; set; }
+    }
+
+    public class SystemActivityStatistic
+    {
+        public DateTime Period { get; set; }
+        public int Count { get; set; }
+    }
+
+    public class AccountActivityStatistic
+    {
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public DateTime Period { get; set; }
+        public int Count { get; set; }
+    }
+
+    public class PageActivityStatistic
+    {
+        public string Name { get; set; }
+        public int Count { get; set; }
+    }
+
+    public class WordStatistic
+    {
+        public DateTime Period { get; set; }
+        public string Word { get; set; }
+    }
+
+    public class StorageUsage
+    {
+        public DateTime Period { get; set; }
+        public long FileSize { get; set; }
+        public long ImageSize { get; set; }
+    }
+}

@@ -1,0 +1,54 @@
+using Pulse.Backend;
+using Pulse.Data;
+
+namespace Pulse.Web
+{
+    /// <summary>
+    /// The services of the site, over the database that Web.config names.
+    /// </summary>
+    public class Backend
+    {
+        private static Backend current;
+
+        public Backend(Database database)
+        {
+            Database = database;
+            Settings = new SettingsService(database);
+            Accounts = new AccountService();
+            Feeds = new FeedService();
+            Activities = new ActivityService();
+            Access = new AccessService();
+            Reports = new ReportService();
+            Notifications = new NotificationService();
+            Files = new FileService();
+            Logs = new LogService();
+        }
+
+        public static Backend Current
+        {
+            get { return current; }
+        }
+
+        public static void Start()
+        {
+            var connectionString = PulseConfiguration.Current.ConnectionString;
+            current = new Backend(connectionString == null ? null : new Database(connectionString));
+        }
+
+        public static void Stop()
+        {
+            current = null;
+        }
+
+        public AccountService Accounts { get; private set; }
+        public FeedService Feeds { get; private set; }
+        public ActivityService Activities { get; private set; }
+        public SettingsService Settings { get; private set; }
+        public AccessService Access { get; private set; }
+        public ReportService Reports { get; private set; }
+        public NotificationService Notifications { get; private set; }
+        public FileService Files { get; private set; }
+        public LogService Logs { get; private set; }
+        public Database Database { get; private set; }
+    }
+}
