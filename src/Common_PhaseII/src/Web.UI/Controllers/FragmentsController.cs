@@ -15,7 +15,7 @@ using System.Net;
 
 namespace Pulse.Web.UI.Controllers
 {
-    [OutputCache(NoStore = true, Duration = 0, VaryByParam = "*")]
+    [RequestOutputCache(NoStore = true, Duration = 0, VaryByParam = "*")]
     public class FragmentsController : Controller
     {
         public ActionResult Index()
