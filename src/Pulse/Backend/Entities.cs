@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Nordetra;
+using Nordetra.Security;
+using Nordetra.Identity.Synchronization;
+using Pulse.Data;
+using Pulse.Import;
+
+namespace Pulse.Backend
+{
+    public class NotificationEmailConfig
+    {
+        public bool PageCanHaveAddress { get; set; }
+        public string PageAddressPrefix { get; set; }
+        public string PageAddressSuffix { get; set; }
+        public System.Net.Mail.MailAddress GetPageAddress(string emailAddress) { throw new NotImplementedException(); }
+    }
+
+    public class CdnConfig
+    {
+        public string Id { get; set; }
+        public bool Disabled { get; set; }
+        public bool ForDocument { get; set; }
+    }
+
+    public class OpenIdRedirector
+    {
+        public void Redirect(System.Web.HttpContext context, string returnUrl) { throw new NotImplementedException(); }
+        public bool ProcessAuthenticationResponse(System.Web.HttpContext context, out UserInfo info) { throw new NotImplementedException(); }
+    }
+
+    public class ExternalSystemLink
+    {
+        public string ExternalSystem { get; set; }
+        public string Key { get; set; }
+    }
+
+    public class Subscription
+    {
+        public Guid FeedId { get; set; }
+    }
+
+    public class SuggestedFeed
+    {
+        public Guid Id { get; set; }
+        public List<IFeedFilter> Feeds { get; set; }
+    }
+
+    public class ExpertiseEntry
+    {
+        public object User { get; set; }
+    }
+
+    public class ClientApp
+    {
+        public string Name { get; set; }
+    }
+
+    public class DirectMessage
+    {
+        public long Sequence { get; set; }
+    }
+
+    public class FeedView : FeedViewSummary
+    {
+        public List<FeedViewItem> Feeds { get; set; }
+    }
+
+    public class FeedViewItem
+    {
+        public Guid FeedId { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class FileCdnInfo
+    {
+        public Guid? CdnId { get; set; }
+    }
+
+    public class FileVersionRecord
+    {
+        public int Version { get; set; }
+        public object FileProcesingStatus { get; set; }
+        public string ProcessingStatusText { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Nordetra;
+using Nordetra.Security;
+using Nordetra.Identity.Synchronization;
+using Pulse.Data;
+using Pulse.Import;
+
+namespace Pulse.Backend
+{
+    public class FileService
+    {
+        public File Get(Guid fileId, bool x) { throw new NotImplementedException(); }
+        public object ListFileVersions(Guid fileId) { throw new NotImplementedException(); }
+    }
+}

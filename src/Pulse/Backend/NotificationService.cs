@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Nordetra;
+using Nordetra.Security;
+using Nordetra.Identity.Synchronization;
+using Pulse.Data;
+using Pulse.Import;
+
+namespace Pulse.Backend
+{
+    public class NotificationService
+    {
+        public void SendActivityNotification(NotificationType type, Account account, Activity activity) { throw new NotImplementedException(); }
+        public object ListUnreadNotificationsByClient() { throw new NotImplementedException(); }
+    }
+}
