@@ -14,8 +14,7 @@ namespace Pulse.Data
 
         public Database(string connectionString)
         {
-            var dataDirectory = Environment.GetEnvironmentVariable("PULSE_DATA") ?? AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory;
-            this.connectionString = connectionString.Replace("|DataDirectory|", dataDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar);
+            this.connectionString = connectionString.Replace("|DataDirectory|", DataDirectory + Path.DirectorySeparatorChar);
             FileName = new SqliteConnectionStringBuilder(this.connectionString).DataSource;
             if (!System.IO.File.Exists(FileName))
             {
@@ -24,6 +23,18 @@ namespace Pulse.Data
                 {
                     Execute(schema.ReadToEnd());
                 }
+            }
+        }
+
+        /// <summary>
+        /// The folder of the site's data (PULSE_DATA, else App_Data): the database and the mail folder Mail.
+        /// </summary>
+        public static string DataDirectory
+        {
+            get
+            {
+                var directory = Environment.GetEnvironmentVariable("PULSE_DATA") ?? AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory;
+                return directory.TrimEnd('/', '\\');
             }
         }
 
