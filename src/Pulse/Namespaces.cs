@@ -9,6 +9,5 @@ namespace Pulse.Web.UI.Security { }
 namespace Pulse.Web.UI.Utilities { }
 namespace WL.ExceptionHandling { }
 namespace SignalR.Hosting.AspNet { }
-namespace SignalR.Transports { }
 namespace Microsoft.IdentityModel.Protocols.WSTrust { }
 namespace Microsoft.IdentityModel.Tokens.SAML11 { }

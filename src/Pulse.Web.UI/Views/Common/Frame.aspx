@@ -11,6 +11,7 @@
 <body>
     <div id="header"><a href="<%= Url.Content("~/") %>">Pulse</a></div>
     <div id="content"></div>
+    <div id="chat" style="display: none"><ul id="chat-messages"></ul><form id="chat-form"><input name="data" /></form></div>
 
     <script type="text/javascript">
     (function () {
@@ -116,6 +117,42 @@
 
         window.addEventListener('hashchange', route);
         route();
+
+        // Chat (chat/, PulseConnection): shows in #chat what the other signed-in users send, sends #chat-form's text.
+        var chat = { form: document.getElementById('chat-form'), list: document.getElementById('chat-messages') };
+        function chatGet(url, done) {
+            var xhr = new XMLHttpRequest();
+            xhr.open('GET', appRoot + url);
+            xhr.onreadystatechange = function () {
+                if (xhr.readyState === 4 && xhr.status === 200) done(JSON.parse(xhr.responseText));
+            };
+            xhr.send();
+        }
+        function poll() {
+            chatGet('chat/poll?connectionId=' + chat.connectionId + '&messageId=' + chat.messageId, function (r) {
+                chat.messageId = r.MessageId;
+                r.Messages.forEach(function (m) {
+                    var li = document.createElement('li');
+                    li.textContent = m.From + ': ' + m.Data;
+                    chat.list.appendChild(li);
+                });
+                poll();
+            });
+        }
+        chatGet('chat/negotiate', function (r) {
+            chat.connectionId = r.ConnectionId;
+            chat.messageId = r.MessageId;
+            document.getElementById('chat').style.display = '';
+            poll();
+        });
+        chat.form.addEventListener('submit', function (e) {
+            e.preventDefault();
+            var xhr = new XMLHttpRequest();
+            xhr.open('POST', appRoot + 'chat/send?connectionId=' + chat.connectionId);
+            xhr.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
+            xhr.send('data=' + encodeURIComponent(chat.form.data.value));
+            chat.form.data.value = '';
+        });
     })();
     </script>
 </body>
