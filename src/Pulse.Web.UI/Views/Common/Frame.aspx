@@ -28,7 +28,7 @@
         // Puts html into #content and runs its inline <script> elements.
         function show(html) {
             content.innerHTML = html;
-            var scripts = content.getElementsByTagName('script');
+            var scripts = Array.prototype.slice.call(content.getElementsByTagName('script'));
             for (var i = 0; i < scripts.length; i++) {
                 var old = scripts[i], s = document.createElement('script');
                 for (var j = 0; j < old.attributes.length; j++)
@@ -85,9 +85,9 @@
 
         // Links and forms that must not be loaded into #content.
         function excluded(url) {
-            var u = url.toLowerCase();
-            return /\/embed(?!security)/.test(u) || /rss$/.test(u.split(/[?#]/)[0]) ||
-                u.indexOf('/services/') >= 0 || u.indexOf('mode=embed') >= 0 || u.indexOf('export') >= 0;
+            var u = url.toLowerCase(), path = u.split(/[?#]/)[0];
+            return /\/embed(?!security)/.test(u) || /rss$/.test(path) || path.indexOf('export') >= 0 ||
+                u.indexOf('/services/') >= 0 || u.indexOf('mode=embed') >= 0;
         }
 
         document.addEventListener('click', function (e) {
@@ -105,7 +105,8 @@
         document.addEventListener('submit', function (e) {
             var form = e.target;
             if (!content.contains(form) || form.target) return;
-            var url = form.getAttribute('action') ? form.action : appRoot + current;
+            // A relative action is relative to the page shown in #content, not to the shell.
+            var url = new URL(form.getAttribute('action') || '', location.origin + appRoot + current).href;
             if (excluded(url)) return;
             e.preventDefault();
             var method = (form.getAttribute('method') || 'GET').toUpperCase();

@@ -1,10 +1,4 @@
 <%@ Page Language="C#" MasterPageFile="~/Views/Shared/FullWidth.master" Inherits="System.Web.Mvc.ViewPage" %>
-<script runat="server">
-    protected override void OnPreInit(EventArgs e) {
-        if (Request["ajax"] == "true") MasterPageFile = "~/Views/Shared/HashFullWidth.master";
-        base.OnPreInit(e);
-    }
-</script>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h1>Page not found</h1>
     <p>The page you asked for does not exist or has been removed.</p>

@@ -1,10 +1,4 @@
 <%@ Page Language="C#" MasterPageFile="~/Views/Shared/FullWidth.master" Inherits="System.Web.Mvc.ViewPage" %>
-<script runat="server">
-    protected override void OnPreInit(EventArgs e) {
-        if (Request["ajax"] == "true") MasterPageFile = "~/Views/Shared/HashFullWidth.master";
-        base.OnPreInit(e);
-    }
-</script>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h1>Upgrading</h1>
     <p>Pulse is being upgraded. Please try again in a few minutes.</p>
