@@ -35,7 +35,10 @@ namespace Pulse
 
     public class DirectAuthenticationProviderDescription : AuthenticationProviderDescription
     {
-        public object CreateValidator(Database database) { throw new NotImplementedException(); }
+        public object CreateValidator(Database database)
+        {
+            return new InternalLoginValidator(database);
+        }
     }
 
     public class BuiltinAuthenticationProviderDescription : DirectAuthenticationProviderDescription
@@ -54,7 +57,28 @@ namespace Pulse
 
     public class PasswordResetToken
     {
-        public static PasswordResetToken CreateFromTicket(string ticket, Settings settings) { throw new NotImplementedException(); }
+        /// <summary>An encrypted forms authentication ticket naming the login, valid for a day.</summary>
+        public static string CreateTicket(string userName)
+        {
+            return System.Web.Security.FormsAuthentication.Encrypt(new System.Web.Security.FormsAuthenticationTicket(userName, false, 1440));
+        }
+
+        public static PasswordResetToken CreateFromTicket(string ticket, Settings settings)
+        {
+            System.Web.Security.FormsAuthenticationTicket decrypted = null;
+            try
+            {
+                decrypted = System.Web.Security.FormsAuthentication.Decrypt(ticket);
+            }
+            catch (ArgumentException)
+            {
+            }
+            catch (FormatException)
+            {
+            }
+            return decrypted == null ? new PasswordResetToken { Expired = true } : new PasswordResetToken { Expired = decrypted.Expired, UserName = decrypted.Name };
+        }
+
         public bool Expired { get; set; }
         public string UserName { get; set; }
     }

@@ -185,7 +185,7 @@ namespace Pulse.Web.UI.Controllers {
 
 				if (account != null) {
 					FormsAuthentication.SetAuthCookie(account.Id.ToString(), false);
-					return Redirect(Request["ReturnUrl"] ?? "/~");
+					return Redirect(Request["ReturnUrl"] ?? "~/");
 				}
 
 				return Redirect("~/E/E500");

@@ -12,23 +12,90 @@ namespace Pulse.Backend
 {
     public class AccountService
     {
+        private const string accountColumns = "a.AccountId, a.FeedId, a.DisplayName, a.EmailAddress, a.DefaultLanguage, a.Disabled, a.RequireSigning, f.EntityTypeId";
+        private readonly Database database;
+
+        public AccountService(Database database)
+        {
+            this.database = database;
+        }
+
         public string GetHostSiteUrl()
         {
             return Pulse.Web.Backend.Current.Settings.GetSettings().HostSiteUrl;
         }
 
-        public IEnumerable<ExternalSystemLink> ListExternalSystemLinksForAccount(Guid accountId) { throw new NotImplementedException(); }
-        public IEnumerable<ExternalSystemLink> ListExternalSystemLinksForAccount(Account account) { throw new NotImplementedException(); }
-        public Account GetAccount(Guid id, bool? x = null) { throw new NotImplementedException(); }
+        public IEnumerable<ExternalSystemLink> ListExternalSystemLinksForAccount(Guid accountId)
+        {
+            return database.Query("SELECT ExternalSystem, ExternalKey FROM ExternalSystemLink WHERE AccountId = @p0",
+                reader => new ExternalSystemLink { ExternalSystem = (string)reader["ExternalSystem"], Key = (string)reader["ExternalKey"] }, accountId);
+        }
+
+        public IEnumerable<ExternalSystemLink> ListExternalSystemLinksForAccount(Account account)
+        {
+            return ListExternalSystemLinksForAccount(account.Id);
+        }
+
+        public Account GetAccount(Guid id, bool? x = null)
+        {
+            return queryAccount("a.AccountId = @p0", id);
+        }
+
         public Account GetAccountByFeed(Guid feedId) { throw new NotImplementedException(); }
-        public Account GetAccountByLogin(string userName) { throw new NotImplementedException(); }
-        public Account GetAccountByInviteCode(string code) { throw new NotImplementedException(); }
-        public Account GetLinkedAccount(string externalSystem, string key, Guid authenticationProviderId) { throw new NotImplementedException(); }
-        public void SendResetPasswordEmail(Account account) { throw new NotImplementedException(); }
-        public void UpdateInternalLogin(string userName, string password) { throw new NotImplementedException(); }
-        public bool IsInvitePending(UserAccount account) { throw new NotImplementedException(); }
-        public bool CanViewPublicContent(Account account) { throw new NotImplementedException(); }
-        public bool CanViewPublicContent(Guid accountId) { throw new NotImplementedException(); }
+
+        public Account GetAccountByLogin(string userName)
+        {
+            return queryAccount("a.AccountId IN (SELECT e.AccountId FROM Login l JOIN ExternalSystemLink e ON l.UserName = e.ExternalKey AND e.ExternalSystem = 'AccountProvider/Id' WHERE l.UserName = @p0)", userName);
+        }
+
+        public Account GetAccountByInviteCode(string code)
+        {
+            return queryAccount("a.InviteCode = @p0", code);
+        }
+
+        public Account GetLinkedAccount(string externalSystem, string key, Guid authenticationProviderId)
+        {
+            return queryAccount("a.AccountId IN (SELECT AccountId FROM ExternalSystemLink WHERE ExternalSystem = @p0 AND ExternalKey = @p1 AND (@p2 = @p3 OR AuthenticationProviderId = @p2))",
+                externalSystem, key, authenticationProviderId, DatabaseConstants.AuthenticationProviders.Any);
+        }
+
+        public void SendResetPasswordEmail(Account account)
+        {
+            var userName = (string)database.Scalar("SELECT l.UserName FROM Login l JOIN ExternalSystemLink e ON l.UserName = e.ExternalKey AND e.ExternalSystem = 'AccountProvider/Id' WHERE e.AccountId = @p0", account.Id);
+            var url = Pulse.Web.Backend.Current.Settings.GetSettings().SiteUrl + "/common/resetpassword?Ticket=" + System.Web.HttpUtility.UrlEncode(PasswordResetToken.CreateTicket(userName));
+            var message = new System.Net.Mail.MailMessage();
+            message.To.Add(account.EmailAddress);
+            message.Subject = "Reset your Pulse password";
+            message.Body = "To choose a new password for " + userName + ", open " + url;
+            MailSender.Send(message);
+        }
+
+        public void UpdateInternalLogin(string userName, string password)
+        {
+            var salt = InternalLoginValidator.CreateSalt();
+            database.Execute("INSERT OR REPLACE INTO Login (UserName, Salt, PasswordHash) VALUES (@p0, @p1, @p2)", userName, salt, InternalLoginValidator.HashPassword(password, salt));
+        }
+
+        public bool IsInvitePending(UserAccount account)
+        {
+            return Convert.ToBoolean(database.Scalar("SELECT InvitePending FROM Account WHERE AccountId = @p0", account.Id));
+        }
+
+        public bool IsAdministrator(Account account)
+        {
+            return Convert.ToBoolean(database.Scalar("SELECT IsAdministrator FROM Account WHERE AccountId = @p0", account.Id));
+        }
+
+        public bool CanViewPublicContent(Account account)
+        {
+            return CanViewPublicContent(account.Id);
+        }
+
+        public bool CanViewPublicContent(Guid accountId)
+        {
+            return database.Scalar("SELECT 1 FROM GroupMember m JOIN SecurityGroup g ON g.GroupId = m.GroupId WHERE m.AccountId = @p0 AND g.CanViewPublicContent = 1", accountId) != null;
+        }
+
         public bool CanCreateSystems() { throw new NotImplementedException(); }
         public object ListAccountSuggestions() { throw new NotImplementedException(); }
         public object ListAccountSuggestionsForList(Guid listId) { throw new NotImplementedException(); }
@@ -36,8 +103,17 @@ namespace Pulse.Backend
         public object ListListSuggestionsForQuestions() { throw new NotImplementedException(); }
         public object GetBadgesAwarded(Account account) { throw new NotImplementedException(); }
         public object GetOrgChart(Account account) { throw new NotImplementedException(); }
-        public Group GetGroup(Guid groupId) { throw new NotImplementedException(); }
-        public IEnumerable<Group> ListGroups() { throw new NotImplementedException(); }
+
+        public Group GetGroup(Guid groupId)
+        {
+            return queryGroups("WHERE GroupId = @p0", groupId).FirstOrDefault();
+        }
+
+        public IEnumerable<Group> ListGroups()
+        {
+            return queryGroups("ORDER BY Name");
+        }
+
         public object GetMyNotificationSetting() { throw new NotImplementedException(); }
         public bool AccountIsSyncronized(Account account) { throw new NotImplementedException(); }
         public System.Security.Cryptography.X509Certificates.X509Certificate2 GetSystemCertificate(SystemAccount account) { throw new NotImplementedException(); }
@@ -50,5 +126,31 @@ namespace Pulse.Backend
         public List<SystemAccount> FindSystems(string searchText, out int total, int take = 10, int skip = 0) { throw new NotImplementedException(); }
         public List<SystemAccount> ListSystems(out int total, EntityListViewType viewType, int take, int skip) { throw new NotImplementedException(); }
         public FollowerStats GetAccountFollowerStats(Guid accountId, bool x) { throw new NotImplementedException(); }
+
+        private Account queryAccount(string where, params object[] args)
+        {
+            return database.Query("SELECT " + accountColumns + " FROM Account a JOIN Feed f ON f.FeedId = a.FeedId WHERE " + where, readAccount, args).FirstOrDefault();
+        }
+
+        private static Account readAccount(Mono.Data.Sqlite.SqliteDataReader reader)
+        {
+            Account account;
+            if (new Guid((string)reader["EntityTypeId"]) == DatabaseConstants.EntityTypes.System)
+                account = new SystemAccount { RequireSigning = Convert.ToBoolean(reader["RequireSigning"]) };
+            else
+                account = new UserAccount { DefaultLanguage = reader["DefaultLanguage"] as string };
+            account.Id = new Guid((string)reader["AccountId"]);
+            account.FeedId = new Guid((string)reader["FeedId"]);
+            account.DisplayName = reader["DisplayName"] as string;
+            account.EmailAddress = reader["EmailAddress"] as string;
+            account.Disabled = Convert.ToBoolean(reader["Disabled"]);
+            return account;
+        }
+
+        private List<Group> queryGroups(string clause, params object[] args)
+        {
+            return database.Query("SELECT GroupId, CanViewPublicContent FROM SecurityGroup " + clause,
+                reader => new Group { Id = new Guid((string)reader["GroupId"]), CanViewPublicContent = Convert.ToBoolean(reader["CanViewPublicContent"]) }, args);
+        }
     }
 }

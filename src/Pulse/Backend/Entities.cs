@@ -55,7 +55,20 @@ namespace Pulse.Backend
 
     public class ClientApp
     {
+        public Guid Id { get; set; }
         public string Name { get; set; }
+        public string RedirectUri { get; set; }
+    }
+
+    /// <summary>
+    /// A feed as the Feed table keeps it.
+    /// </summary>
+    public class Feed : IFeed
+    {
+        public Guid FeedId { get; set; }
+        public Guid EntityTypeId { get; set; }
+        public string Name { get; set; }
+        public string Url { get; set; }
     }
 
     public class DirectMessage

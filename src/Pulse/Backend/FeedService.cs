@@ -12,11 +12,27 @@ namespace Pulse.Backend
 {
     public class FeedService
     {
+        private readonly Database database;
+
+        public FeedService(Database database)
+        {
+            this.database = database;
+        }
+
         public Page GetPage(Guid pageId, bool? x = null) { throw new NotImplementedException(); }
         public Page GetPageByExternalKey(string externalKey) { throw new NotImplementedException(); }
         public Page GetPageByUrl(string url) { throw new NotImplementedException(); }
         public Page GetPageByName(string name) { throw new NotImplementedException(); }
-        public IFeed GetFeed(Guid feedId, bool x = true) { throw new NotImplementedException(); }
+        public IFeed GetFeed(Guid feedId, bool x = true)
+        {
+            return database.Query("SELECT FeedId, Name, EntityTypeId, Url FROM Feed WHERE FeedId = @p0", reader => new Feed
+            {
+                FeedId = new Guid((string)reader["FeedId"]),
+                Name = reader["Name"] as string,
+                EntityTypeId = new Guid((string)reader["EntityTypeId"]),
+                Url = reader["Url"] as string
+            }, feedId).FirstOrDefault();
+        }
         public IHasFeed GetStream(Guid id, AccessLevel accessLevel) { throw new NotImplementedException(); }
         public IHasFeed GetStreamByFeed(IFeed feed) { throw new NotImplementedException(); }
         public IHasFeed GetStreamByFeed(Guid feedId) { throw new NotImplementedException(); }

@@ -14,10 +14,10 @@ namespace Pulse.Web
         {
             Database = database;
             Settings = new SettingsService(database);
-            Accounts = new AccountService();
-            Feeds = new FeedService();
+            Accounts = new AccountService(database);
+            Feeds = new FeedService(database);
             Activities = new ActivityService();
-            Access = new AccessService();
+            Access = new AccessService(database);
             Reports = new ReportService();
             Notifications = new NotificationService();
             Files = new FileService();

@@ -32,7 +32,8 @@ namespace Pulse.Web.Modules
             {
                 account = Backend.Current.Accounts.GetAccount(accountId);
             }
-            return new PulseContext(new SecurityContext(account), new FeedContext(account == null ? null : Backend.Current.Feeds.GetFeed(account.FeedId)));
+            var securityContext = new SecurityContext(account) { IsAdministrator = account != null && Backend.Current.Accounts.IsAdministrator(account) };
+            return new PulseContext(securityContext, new FeedContext(account == null ? null : Backend.Current.Feeds.GetFeed(account.FeedId)));
         }
     }
 }
