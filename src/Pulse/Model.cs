@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using Nordetra;
 using Nordetra.Security;
 using Pulse.Backend;
@@ -25,23 +27,41 @@ namespace Pulse
         public Guid Id { get; set; }
     }
 
+    [DisplayName("WS-Federation")]
     public class FederatedAuthenticationProviderDescription : AuthenticationProviderDescription
     {
+        [JsonProperty("IssuerUrl", Required = Required.Always)]
+        [DisplayName("Issuer URL")]
+        [Description("The address of the identity provider's WS-Federation sign-in page.")]
         public string IssuerUrl { get; set; }
+
+        [JsonProperty("IssuerName", Required = Required.Always)]
+        [DisplayName("Issuer name")]
+        [Description("The name of the identity provider, as it appears in its tokens.")]
         public string IssuerName { get; set; }
+
+        [JsonProperty("IssuerCertThumbprint", Required = Required.Always)]
+        [DisplayName("Issuer certificate thumbprint")]
+        [Description("The thumbprint of the certificate with which the identity provider signs its tokens.")]
         public string IssuerCertThumbprint { get; set; }
+
+        [JsonProperty("PulseAuthenticationClaim")]
+        [DisplayName("Account claim")]
+        [Description("The type of the claim whose value names the Pulse account.")]
         public string PulseAuthenticationClaim { get; set; }
     }
 
-    public class DirectAuthenticationProviderDescription : AuthenticationProviderDescription
+    public abstract class DirectAuthenticationProviderDescription : AuthenticationProviderDescription
     {
         public object CreateValidator(Database database) { throw new NotImplementedException(); }
     }
 
+    [DisplayName("Built-in login")]
     public class BuiltinAuthenticationProviderDescription : DirectAuthenticationProviderDescription
     {
     }
 
+    [DisplayName("OpenID")]
     public class OpenIdAuthenticationProviderDescription : AuthenticationProviderDescription
     {
         public OpenIdRedirector GetRedirector() { throw new NotImplementedException(); }
@@ -128,6 +148,7 @@ namespace Pulse
     public class Group : ISecurityPrincipal
     {
         public Guid Id { get; set; }
+        public string Name { get; set; }
         public bool CanViewPublicContent { get; set; }
     }
 
@@ -186,6 +207,23 @@ namespace Pulse
     public class DomainSecurity
     {
         public Guid? DomainSecurityProviderId { get; set; }
+    }
+
+    /// <summary>
+    /// A domain security provider of the settings: it decides which sites may embed the streams of a system.
+    /// </summary>
+    public abstract class DomainSecurityProviderDescription
+    {
+        public Guid Id { get; set; }
+    }
+
+    [DisplayName("Allowed domains")]
+    public class AllowedDomainsSecurityProviderDescription : DomainSecurityProviderDescription
+    {
+        [JsonProperty("Domains", Required = Required.Always)]
+        [DisplayName("Domains")]
+        [Description("The host names of the sites that may embed the streams, separated by commas.")]
+        public string Domains { get; set; }
     }
 
     public class Conversation

@@ -39,7 +39,7 @@ namespace Pulse
 
         public IEnumerable<Type> RegisteredDomainSecurityProviders
         {
-            get { return registered(typeof(DomainSecurity)); }
+            get { return registered(typeof(DomainSecurityProviderDescription)); }
         }
 
         public Settings GetSettings()

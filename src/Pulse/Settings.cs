@@ -20,10 +20,12 @@ namespace Pulse
         public List<string> SupportedLanguagesList { get; set; }
         public string DefaultLanguage { get; set; }
         public List<AuthenticationProviderDescription> AuthenticationProviders { get; set; }
-        public List<DomainSecurity> DomainSecurityProviders { get; set; }
+        public List<DomainSecurityProviderDescription> DomainSecurityProviders { get; set; }
         public bool EnableClientAccess { get; set; }
         public bool EnableVideoEncoding { get; set; }
         public NotificationEmailConfig NotificationEmailConfig { get; set; }
+        public bool AccountSyncEnabled { get; set; }
+        public TimeSpan AccountSyncTaskPeriod { get; set; }
     }
 
     public static class StringExtensions

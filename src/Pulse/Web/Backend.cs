@@ -21,7 +21,7 @@ namespace Pulse.Web
             Reports = new ReportService();
             Notifications = new NotificationService();
             Files = new FileService();
-            Logs = new LogService();
+            Logs = new LogService(database);
         }
 
         public static Backend Current
