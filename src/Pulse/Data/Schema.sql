@@ -69,3 +69,17 @@ CREATE TABLE ClientGrant (
     AccountId TEXT NOT NULL REFERENCES Account (AccountId),
     PRIMARY KEY (ClientId, AccountId)
 );
+
+CREATE TABLE Certificate (
+    Name TEXT NOT NULL PRIMARY KEY,
+    Data BLOB NOT NULL
+);
+
+CREATE TABLE Log (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    TimeUtc TEXT NOT NULL,
+    EventType INTEGER NOT NULL,
+    EventId INTEGER NOT NULL,
+    Source TEXT NOT NULL,
+    Message TEXT NOT NULL
+);
