@@ -44,7 +44,12 @@ namespace Pulse
 
     public class OpenIdAuthenticationProviderDescription : AuthenticationProviderDescription
     {
-        public OpenIdRedirector GetRedirector() { throw new NotImplementedException(); }
+        public string ProviderEndpoint { get; set; }
+
+        public OpenIdRedirector GetRedirector()
+        {
+            return new OpenIdRedirector(ProviderEndpoint);
+        }
     }
 
     public interface IUserNamePasswordValidator

@@ -1,8 +1,6 @@
-// Stand-in for an outside library that Pulse calls (see README.md): only the members the code uses.
-using System;
+// Stand-in for the Windows Live ID OAuth WRAP helper for ASP.NET (Microsoft.Live, see README.md): the token store
+// that the application provides.
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 
 namespace Microsoft.Live
 {

@@ -341,7 +341,7 @@ namespace Pulse.Web.UI.Controllers {
 			return new HttpUnauthorizedResult();
 		}
 
-		[AcceptVerbs("POST")]
+		[AcceptVerbs("POST"), ValidateInput(false)]
 		public ActionResult FederatedLoginReturn() {
 			var settings = Backend.Current.Settings.GetSettings();
 			var authProvider = settings.AuthenticationProviders.OfType<FederatedAuthenticationProviderDescription>().SingleOrDefault();
@@ -496,7 +496,7 @@ namespace Pulse.Web.UI.Controllers {
 		public ActionResult OpenIdLoginPost() {
 			
 			var provider = PulseConfiguration.Current.GetSettings().AuthenticationProviders.OfType<OpenIdAuthenticationProviderDescription>().First();
-			provider.GetRedirector().Redirect(System.Web.HttpContext.Current, System.Web.VirtualPathUtility.ToAbsolute("OpenIdLoginReturn"));
+			provider.GetRedirector().Redirect(System.Web.HttpContext.Current, System.Web.VirtualPathUtility.ToAbsolute("~/OpenIdLoginReturn"));
 
 			return Redirect("~/");
 		}

@@ -25,12 +25,6 @@ namespace Pulse.Backend
         public bool ForDocument { get; set; }
     }
 
-    public class OpenIdRedirector
-    {
-        public void Redirect(System.Web.HttpContext context, string returnUrl) { throw new NotImplementedException(); }
-        public bool ProcessAuthenticationResponse(System.Web.HttpContext context, out UserInfo info) { throw new NotImplementedException(); }
-    }
-
     public class ExternalSystemLink
     {
         public string ExternalSystem { get; set; }
