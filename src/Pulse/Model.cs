@@ -106,6 +106,21 @@ namespace Pulse
         Guid FeedFilterId { get; }
     }
 
+    public class Feed : IFeed, IHasFeed
+    {
+        public Guid FeedId { get; set; }
+        public Guid EntityTypeId { get; set; }
+        public string Name { get; set; }
+        public string Url { get; set; }
+    }
+
+    public class FeedFilter : IFeedFilter
+    {
+        public Guid FeedId { get; set; }
+        public Guid FeedFilterId { get; set; }
+        public FeedType FeedType { get; set; }
+    }
+
     public class Account : IHasFeed, ISecurityPrincipal
     {
         public Guid Id { get; set; }
@@ -180,6 +195,7 @@ namespace Pulse
     public class EntityType
     {
         public Guid Id { get; set; }
+        public string Code { get; set; }
         public Guid? OwnerAppId { get; set; }
     }
 
@@ -295,14 +311,15 @@ namespace Pulse
 
     public class Activity
     {
+        public Guid Id { get; set; }
         public IHasFeed To { get; set; }
         public Account PostedBy { get; set; }
         public DateTime PostedUtc { get; set; }
+        public string Text { get; set; }
     }
 
     public class TopLevelActivity : Activity
     {
-        public string Text { get; set; }
         public int TotalLikes { get; set; }
         public int TotalComments { get; set; }
     }
@@ -316,6 +333,11 @@ namespace Pulse
     public class ShareLinkActivity : TopLevelActivity
     {
         public string LinkUrl { get; set; }
+    }
+
+    public class ShareImageActivity : TopLevelActivity
+    {
+        public Guid ImageId { get; set; }
     }
 
     public class QuestionActivity : TopLevelActivity

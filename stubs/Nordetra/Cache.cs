@@ -55,11 +55,15 @@ namespace Nordetra
         }
 
         public T Value { get; private set; }
+        public TreeNode<T> Parent { get; set; }
         public List<TreeNode<T>> Children { get; private set; }
 
+        /// <summary>
+        /// The root of the node's tree.
+        /// </summary>
         public object Tree
         {
-            get { return this; }
+            get { return Parent == null ? this : Parent.Tree; }
         }
     }
 }

@@ -62,13 +62,13 @@ namespace Pulse.Web.UI.Controllers
                 ListDetail list = Backend.Current.Feeds.GetListByName(handle);
                 if (list != null)
                 {
-                    return Redirect(string.Format("~/streams/{0}/activities{1}{2}", list.FeedId, Request.QueryString.HasKeys() ? "?" : string.Empty, Request.QueryString));
+                    return Redirect(string.Format("~/streams/{0}/activities{1}{2}", list.FeedId, Request.QueryString.Count > 0 ? "?" : string.Empty, Request.QueryString));
                 }
 
                 if (Request["autoCreate"] == "true")
                 {
                     var newList = Backend.Current.Feeds.CreateOrGetList(handle);
-                    return Redirect(string.Format("~/streams/{0}/activities{1}{2}", newList.FeedId, Request.QueryString.HasKeys() ? "?" : string.Empty, Request.QueryString));
+                    return Redirect(string.Format("~/streams/{0}/activities{1}{2}", newList.FeedId, Request.QueryString.Count > 0 ? "?" : string.Empty, Request.QueryString));
                 }
 
                 throw new HttpException(404, "Resource Not Found");
@@ -81,7 +81,7 @@ namespace Pulse.Web.UI.Controllers
 
             if (linkedAccount != null)
             {
-                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", linkedAccount.FeedId, Request.QueryString.HasKeys() ? "?" : string.Empty, Request.QueryString));
+                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", linkedAccount.FeedId, Request.QueryString.Count > 0 ? "?" : string.Empty, Request.QueryString));
             }
 
             throw new HttpException(404, "Resource Not Found");
@@ -143,7 +143,7 @@ namespace Pulse.Web.UI.Controllers
             if (list != null)
             {
                 var feed = Backend.Current.Feeds.GetFeedByStream(list, AccessLevel.Write);
-                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", feed.FeedId, Request.QueryString.HasKeys() ? "?" : string.Empty, Request.QueryString));
+                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", feed.FeedId, Request.QueryString.Count > 0 ? "?" : string.Empty, Request.QueryString));
             }
 
             throw new HttpException(404, "Resource Not Found");
@@ -156,7 +156,7 @@ namespace Pulse.Web.UI.Controllers
             if (page != null)
             {
                 var feed = Backend.Current.Feeds.GetFeedByStream(page, AccessLevel.Write);
-                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", feed.FeedId, Request.QueryString.HasKeys() ? "?" : string.Empty, Request.QueryString));
+                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", feed.FeedId, Request.QueryString.Count > 0 ? "?" : string.Empty, Request.QueryString));
             }
 
             throw new HttpException(404, "Resource Not Found");
@@ -352,9 +352,9 @@ namespace Pulse.Web.UI.Controllers
 
             InitViewsAndFilters(Request, ViewData);
 
-            if ((ActivityView)ViewData["View"] == ActivityView.PublicTimeline)
+            if (ActivityView.PublicTimeline.Equals(ViewData["View"]))
             {
-                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", PulseContext.Current.SecurityContext.Account.Id, Request.QueryString.HasKeys() ? "?" : string.Empty, Request.QueryString));
+                return Redirect(string.Format("~/streams/{0}/activities{1}{2}", PulseContext.Current.SecurityContext.Account.Id, Request.QueryString.Count > 0 ? "?" : string.Empty, Request.QueryString));
             }
 
             if (!PulseContext.Current.SecurityContext.CanViewPublicContent)

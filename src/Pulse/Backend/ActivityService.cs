@@ -16,7 +16,13 @@ namespace Pulse.Backend
         public void ClearNotification(Guid notificationId, bool x) { throw new NotImplementedException(); }
         public Activity GetActivityFull(Guid activityId) { throw new NotImplementedException(); }
         public void UpdateFile(Guid fileId, Guid activityId, string fileName, string contentType, Stream stream) { throw new NotImplementedException(); }
-        public object GetTimeline(DateTime start, DateTime end) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The activities posted between start and end (UTC) that the signed-in account may read, newest first.
+        /// </summary>
+        public object GetTimeline(DateTime start, DateTime end)
+        {
+            return Cache.ListActivities("a.PostedUtc BETWEEN @p2 AND @p3", "a.PostedUtc DESC", ActivityFilter.None, 0, -1, start, end);
+        }
         public NotificationSet ListPreviousNotifications(NotificationFilter filter, string previousKey, int pageSize) { throw new NotImplementedException(); }
         public NotificationSet ListRecentNotifications(NotificationFilter filter, string sinceKey = null, int pageSize = 20) { throw new NotImplementedException(); }
         public long GetUnreadNotificationCount() { throw new NotImplementedException(); }

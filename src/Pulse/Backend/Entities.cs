@@ -74,6 +74,12 @@ namespace Pulse.Backend
         public string Name { get; set; }
     }
 
+    public class FileSource
+    {
+        public string Name { get; set; }
+        public string Url { get; set; }
+    }
+
     public class FileCdnInfo
     {
         public Guid? CdnId { get; set; }

@@ -3,3 +3,136 @@ CREATE TABLE Setting (
     Name TEXT NOT NULL PRIMARY KEY,
     Value TEXT NOT NULL
 );
+
+-- Streams that activities are posted to; every account has its own (EntityTypeId: DatabaseConstants.EntityTypes).
+CREATE TABLE Feed (
+    FeedId TEXT NOT NULL PRIMARY KEY,
+    Name TEXT,
+    EntityTypeId TEXT NOT NULL,
+    Url TEXT
+);
+
+-- The kinds of feeds: DatabaseConstants.EntityTypes, and the item types of apps (OwnerAppId).
+CREATE TABLE EntityType (
+    Id TEXT NOT NULL PRIMARY KEY,
+    Code TEXT NOT NULL UNIQUE,
+    OwnerAppId TEXT
+);
+INSERT INTO EntityType (Id, Code) VALUES
+    ('3a062438-a168-6450-50ba-ae7ccd7da1af', 'user'),
+    ('5b17b9cd-de93-6dad-9a23-759f40211903', 'group'),
+    ('96abdb92-908c-21e8-5a48-7b0d8966e91c', 'system'),
+    ('cc46a104-3fd4-df10-a5be-bd6781b04074', 'tag'),
+    ('b57aef8c-9b12-3b64-b8af-a257015557e2', 'custom');
+
+-- Groups and custom pages; ParentFeedId is the feed of the system that owns a custom page.
+CREATE TABLE Page (
+    Id TEXT NOT NULL PRIMARY KEY,
+    FeedId TEXT NOT NULL UNIQUE,
+    ParentFeedId TEXT,
+    Name TEXT NOT NULL,
+    Description TEXT,
+    IsBrowsable INTEGER NOT NULL DEFAULT 1,
+    ExternalKey TEXT,
+    EmailAddress TEXT
+);
+
+-- Tags.
+CREATE TABLE List (
+    Id TEXT NOT NULL PRIMARY KEY,
+    FeedId TEXT NOT NULL UNIQUE,
+    Name TEXT NOT NULL UNIQUE COLLATE NOCASE,
+    ParentId TEXT
+);
+
+-- FeedType: 0 Primary (every activity of the feed), 1 ReadLater (the activities in FeedFilterActivity).
+CREATE TABLE FeedFilter (
+    FeedFilterId TEXT NOT NULL PRIMARY KEY,
+    FeedId TEXT NOT NULL,
+    FeedType INTEGER NOT NULL,
+    UNIQUE (FeedId, FeedType)
+);
+
+CREATE TABLE FeedFilterActivity (
+    FeedFilterId TEXT NOT NULL,
+    ActivityId TEXT NOT NULL,
+    PRIMARY KEY (FeedFilterId, ActivityId)
+);
+
+-- A user's named views of several feeds; Type 0 Personal.
+CREATE TABLE FeedView (
+    Id TEXT NOT NULL PRIMARY KEY,
+    AccountId TEXT NOT NULL,
+    Name TEXT NOT NULL,
+    Type INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE FeedViewFeed (
+    FeedViewId TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    PRIMARY KEY (FeedViewId, FeedId)
+);
+
+-- Who follows which feed.
+CREATE TABLE Subscription (
+    AccountId TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    Notify INTEGER NOT NULL DEFAULT 0,
+    Favorite INTEGER NOT NULL DEFAULT 0,
+    PRIMARY KEY (AccountId, FeedId)
+);
+
+-- Access per stream: an account or a group (PrincipalId) has an AccessLevel (0 Administer ... 6 NoAccess) on a feed.
+CREATE TABLE FeedAccess (
+    FeedId TEXT NOT NULL,
+    PrincipalId TEXT NOT NULL,
+    AccessLevel INTEGER NOT NULL,
+    PRIMARY KEY (FeedId, PrincipalId)
+);
+
+-- Invitations of accounts to pages.
+CREATE TABLE Invite (
+    FeedId TEXT NOT NULL,
+    AccountId TEXT NOT NULL,
+    PRIMARY KEY (FeedId, AccountId)
+);
+
+-- Where files can be picked from when posting to a feed.
+CREATE TABLE FileSource (
+    FeedId TEXT NOT NULL,
+    Name TEXT NOT NULL,
+    Url TEXT NOT NULL
+);
+
+CREATE TABLE Badge (
+    AccountId TEXT NOT NULL,
+    Name TEXT NOT NULL,
+    AwardedUtc DATETIME NOT NULL
+);
+
+-- Type: Status, Question, Answer, Comment, Like, ShareFile, ShareLink, ShareImage, Task, AccountRelated, PageRelated,
+-- ListRelated. Answers, comments and likes have the ParentId of their activity. The related (follow) activities name the
+-- followed account, page or list in ReferencedId (and a system's feed in ReferencedFeedId).
+CREATE TABLE Activity (
+    Id TEXT NOT NULL PRIMARY KEY,
+    Type TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    PostedById TEXT NOT NULL,
+    PostedUtc DATETIME NOT NULL,
+    Text TEXT,
+    ParentId TEXT,
+    FileId TEXT,
+    FileName TEXT,
+    LinkUrl TEXT,
+    ImageId TEXT,
+    ReferencedId TEXT,
+    ReferencedFeedId TEXT
+);
+CREATE INDEX ActivityFeed ON Activity (FeedId, PostedUtc);
+
+-- The feeds (accounts, pages, tags) an activity mentions.
+CREATE TABLE Mention (
+    ActivityId TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    PRIMARY KEY (ActivityId, FeedId)
+);

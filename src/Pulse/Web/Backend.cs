@@ -14,9 +14,9 @@ namespace Pulse.Web
         {
             Database = database;
             Settings = new SettingsService(database);
-            Accounts = new AccountService();
-            Feeds = new FeedService();
-            Activities = new ActivityService();
+            Accounts = new AccountService(database);
+            Feeds = new FeedService(database);
+            Activities = new ActivityService { Cache = new ActivityCache(database) };
             Access = new AccessService();
             Reports = new ReportService();
             Notifications = new NotificationService();

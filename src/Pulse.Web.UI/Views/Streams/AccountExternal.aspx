@@ -1,0 +1,11 @@
+<%@ Page Language="C#" MasterPageFile="~/Views/Shared/ThreeColumn.master" Inherits="System.Web.Mvc.ViewPage" %>
+<asp:Content ContentPlaceHolderID="MainContent" runat="server">
+    <h1><%: ((Account)ViewData["Account"]).DisplayName %> (customer)</h1>
+    <% Html.RenderPartial("ActivityList"); %>
+</asp:Content>
+<asp:Content ContentPlaceHolderID="RightContent" runat="server">
+    <h3>Groups</h3>
+    <% foreach (var page in (IEnumerable<PageSummary>)ViewData["PagesWithPermission"]) { %>
+        <p><a href="<%= Url.Content("~/streams/" + page.FeedId + "/activities") %>"><%: page.Name %></a></p>
+    <% } %>
+</asp:Content>

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<!DOCTYPE html>
+<html>
+<head><meta charset="utf-8" /><title>Pulse</title></head>
+<body>
+    <h1><%: ViewData["Account"] != null ? ((Account)ViewData["Account"]).DisplayName : ViewData["Page"] != null ? ((PageSummary)ViewData["Page"]).Name : ViewData["List"] != null ? ((ListSummary)ViewData["List"]).Name : "My stream" %></h1>
+    <% Html.RenderPartial("ActivityList"); %>
+</body>
+</html>

@@ -1,0 +1,5 @@
+<%@ Page Language="C#" MasterPageFile="~/Views/Shared/ThreeColumn.master" Inherits="System.Web.Mvc.ViewPage" %>
+<asp:Content ContentPlaceHolderID="MainContent" runat="server">
+    <h1><%: ((PageSummary)ViewData["Page"]).Name %></h1>
+    <p>Only the members of this group can read it.</p>
+</asp:Content>

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" MasterPageFile="~/Views/Shared/ThreeColumn.master" Inherits="System.Web.Mvc.ViewPage" %>
+<asp:Content ContentPlaceHolderID="MainContent" runat="server">
+    <h1><%: ((Account)ViewData["Account"]).DisplayName %></h1>
+    <% Html.RenderPartial("ActivityList"); %>
+</asp:Content>
+<asp:Content ContentPlaceHolderID="RightContent" runat="server">
+    <% foreach (var child in (Dictionary<EntityType, int>)ViewData["Children"]) { %>
+        <h3><%: child.Key.Code %> (<%: child.Value %>)</h3>
+        <% foreach (var page in (IEnumerable<PageSummary>)ViewData["Children_" + child.Key.Id]) { %>
+            <p><a href="<%= Url.Content("~/streams/" + page.FeedId + "/activities") %>"><%: page.Name %></a></p>
+        <% } %>
+    <% } %>
+</asp:Content>
