@@ -17,7 +17,7 @@ namespace Pulse.Web
             Accounts = new AccountService(database);
             Feeds = new FeedService(database);
             Activities = new ActivityService { Cache = new ActivityCache(database) };
-            Access = new AccessService();
+            Access = new AccessService(database);
             Reports = new ReportService();
             Notifications = new NotificationService();
             Files = new FileService();

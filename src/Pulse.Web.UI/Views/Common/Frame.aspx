@@ -11,6 +11,7 @@
 <body>
     <div id="header"><a href="<%= Url.Content("~/") %>">Pulse</a></div>
     <div id="content"></div>
+    <div id="chat" style="display: none"><ul id="chat-messages"></ul><form id="chat-form"><input name="data" /></form></div>
 
     <script type="text/javascript">
     (function () {
@@ -28,7 +29,7 @@
         // Puts html into #content and runs its inline <script> elements.
         function show(html) {
             content.innerHTML = html;
-            var scripts = content.getElementsByTagName('script');
+            var scripts = Array.prototype.slice.call(content.getElementsByTagName('script'));
             for (var i = 0; i < scripts.length; i++) {
                 var old = scripts[i], s = document.createElement('script');
                 for (var j = 0; j < old.attributes.length; j++)
@@ -85,9 +86,9 @@
 
         // Links and forms that must not be loaded into #content.
         function excluded(url) {
-            var u = url.toLowerCase();
-            return /\/embed(?!security)/.test(u) || /rss$/.test(u.split(/[?#]/)[0]) ||
-                u.indexOf('/services/') >= 0 || u.indexOf('mode=embed') >= 0 || u.indexOf('export') >= 0;
+            var u = url.toLowerCase(), path = u.split(/[?#]/)[0];
+            return /\/embed(?!security)/.test(u) || /rss$/.test(path) || path.indexOf('export') >= 0 ||
+                u.indexOf('/services/') >= 0 || u.indexOf('mode=embed') >= 0;
         }
 
         document.addEventListener('click', function (e) {
@@ -105,7 +106,8 @@
         document.addEventListener('submit', function (e) {
             var form = e.target;
             if (!content.contains(form) || form.target) return;
-            var url = form.getAttribute('action') ? form.action : appRoot + current;
+            // A relative action is relative to the page shown in #content, not to the shell.
+            var url = new URL(form.getAttribute('action') || '', location.origin + appRoot + current).href;
             if (excluded(url)) return;
             e.preventDefault();
             var method = (form.getAttribute('method') || 'GET').toUpperCase();
@@ -116,6 +118,42 @@
 
         window.addEventListener('hashchange', route);
         route();
+
+        // Chat (chat/, PulseConnection): shows in #chat what the other signed-in users send, sends #chat-form's text.
+        var chat = { form: document.getElementById('chat-form'), list: document.getElementById('chat-messages') };
+        function chatGet(url, done) {
+            var xhr = new XMLHttpRequest();
+            xhr.open('GET', appRoot + url);
+            xhr.onreadystatechange = function () {
+                if (xhr.readyState === 4 && xhr.status === 200) done(JSON.parse(xhr.responseText));
+            };
+            xhr.send();
+        }
+        function poll() {
+            chatGet('chat/poll?connectionId=' + chat.connectionId + '&messageId=' + chat.messageId, function (r) {
+                chat.messageId = r.MessageId;
+                r.Messages.forEach(function (m) {
+                    var li = document.createElement('li');
+                    li.textContent = m.From + ': ' + m.Data;
+                    chat.list.appendChild(li);
+                });
+                poll();
+            });
+        }
+        chatGet('chat/negotiate', function (r) {
+            chat.connectionId = r.ConnectionId;
+            chat.messageId = r.MessageId;
+            document.getElementById('chat').style.display = '';
+            poll();
+        });
+        chat.form.addEventListener('submit', function (e) {
+            e.preventDefault();
+            var xhr = new XMLHttpRequest();
+            xhr.open('POST', appRoot + 'chat/send?connectionId=' + chat.connectionId);
+            xhr.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
+            xhr.send('data=' + encodeURIComponent(chat.form.data.value));
+            chat.form.data.value = '';
+        });
     })();
     </script>
 </body>
