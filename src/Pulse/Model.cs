@@ -155,6 +155,13 @@ namespace Pulse
         Guid FeedFilterId { get; }
     }
 
+    public class FeedFilter : IFeedFilter
+    {
+        public Guid FeedId { get; set; }
+        public Guid FeedFilterId { get; set; }
+        public FeedType FeedType { get; set; }
+    }
+
     public class Account : IHasFeed, ISecurityPrincipal
     {
         public Guid Id { get; set; }
@@ -230,6 +237,7 @@ namespace Pulse
     public class EntityType
     {
         public Guid Id { get; set; }
+        public string Code { get; set; }
         public Guid? OwnerAppId { get; set; }
     }
 
@@ -362,14 +370,15 @@ namespace Pulse
 
     public class Activity
     {
+        public Guid Id { get; set; }
         public IHasFeed To { get; set; }
         public Account PostedBy { get; set; }
         public DateTime PostedUtc { get; set; }
+        public string Text { get; set; }
     }
 
     public class TopLevelActivity : Activity
     {
-        public string Text { get; set; }
         public int TotalLikes { get; set; }
         public int TotalComments { get; set; }
     }
@@ -383,6 +392,11 @@ namespace Pulse
     public class ShareLinkActivity : TopLevelActivity
     {
         public string LinkUrl { get; set; }
+    }
+
+    public class ShareImageActivity : TopLevelActivity
+    {
+        public Guid ImageId { get; set; }
     }
 
     public class QuestionActivity : TopLevelActivity

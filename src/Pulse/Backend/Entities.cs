@@ -57,7 +57,7 @@ namespace Pulse.Backend
     /// <summary>
     /// A feed as the Feed table keeps it.
     /// </summary>
-    public class Feed : IFeed
+    public class Feed : IFeed, IHasFeed
     {
         public Guid FeedId { get; set; }
         public Guid EntityTypeId { get; set; }
@@ -79,6 +79,12 @@ namespace Pulse.Backend
     {
         public Guid FeedId { get; set; }
         public string Name { get; set; }
+    }
+
+    public class FileSource
+    {
+        public string Name { get; set; }
+        public string Url { get; set; }
     }
 
     public class FileCdnInfo

@@ -16,7 +16,7 @@ namespace Pulse.Web
             Settings = new SettingsService(database);
             Accounts = new AccountService(database);
             Feeds = new FeedService(database);
-            Activities = new ActivityService();
+            Activities = new ActivityService { Cache = new ActivityCache(database) };
             Access = new AccessService(database);
             Reports = new ReportService();
             Notifications = new NotificationService();
