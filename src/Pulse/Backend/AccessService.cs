@@ -10,7 +10,7 @@ using Pulse.Import;
 
 namespace Pulse.Backend
 {
-    public class AccessService
+    public partial class AccessService
     {
         private readonly Database database;
 

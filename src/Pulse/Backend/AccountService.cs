@@ -10,7 +10,7 @@ using Pulse.Import;
 
 namespace Pulse.Backend
 {
-    public class AccountService
+    public partial class AccountService
     {
         private const string accountColumns = "a.AccountId, a.FeedId, a.DisplayName, a.EmailAddress, a.DefaultLanguage, a.Disabled, a.RequireSigning, f.EntityTypeId";
         private readonly Database database;

@@ -11,7 +11,7 @@ using Mono.Data.Sqlite;
 
 namespace Pulse.Backend
 {
-    public class ActivityCache
+    public partial class ActivityCache
     {
         private const int pageSize = 20;
         private const string activityColumns = "SELECT a.*, f.Name AS FeedName, f.EntityTypeId, f.Url, " +

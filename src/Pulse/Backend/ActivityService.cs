@@ -10,7 +10,7 @@ using Pulse.Import;
 
 namespace Pulse.Backend
 {
-    public class ActivityService
+    public partial class ActivityService
     {
         public ActivityCache Cache { get; set; }
         public void ClearNotification(Guid notificationId, bool x) { throw new NotImplementedException(); }

@@ -11,7 +11,7 @@ using Mono.Data.Sqlite;
 
 namespace Pulse.Backend
 {
-    public class FeedService
+    public partial class FeedService
     {
         private const string pageColumns = "SELECT Id, FeedId, Name, IsBrowsable, EmailAddress FROM Page ";
         private const string listColumns = "SELECT Id, FeedId, Name FROM List ";

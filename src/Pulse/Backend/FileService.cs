@@ -10,7 +10,7 @@ using Pulse.Import;
 
 namespace Pulse.Backend
 {
-    public class FileService
+    public partial class FileService
     {
         public File Get(Guid fileId, bool x) { throw new NotImplementedException(); }
         public object ListFileVersions(Guid fileId) { throw new NotImplementedException(); }

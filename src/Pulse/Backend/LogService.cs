@@ -9,7 +9,7 @@ namespace Pulse.Backend
     /// <summary>
     /// The site's log (table Log), filled by LogTraceListener with what the site traces.
     /// </summary>
-    public class LogService
+    public partial class LogService
     {
         private readonly Database database;
 

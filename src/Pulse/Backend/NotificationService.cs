@@ -10,7 +10,7 @@ using Pulse.Import;
 
 namespace Pulse.Backend
 {
-    public class NotificationService
+    public partial class NotificationService
     {
         public void SendActivityNotification(NotificationType type, Account account, Activity activity) { throw new NotImplementedException(); }
         public object ListUnreadNotificationsByClient() { throw new NotImplementedException(); }

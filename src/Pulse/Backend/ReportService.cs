@@ -10,7 +10,7 @@ using Pulse.Import;
 
 namespace Pulse.Backend
 {
-    public class ReportService
+    public partial class ReportService
     {
         public List<UserCountStatistic> GetUserCountByDate(DateTime start, DateTime end, ReportPeriod period) { throw new NotImplementedException(); }
         public List<SystemActivityStatistic> GetSystemActivityByDate(DateTime start, DateTime end, ReportPeriod period) { throw new NotImplementedException(); }
