@@ -15,7 +15,6 @@ namespace Pulse.Backend
         public ActivityCache Cache { get; set; }
         public void ClearNotification(Guid notificationId, bool x) { throw new NotImplementedException(); }
         public Activity GetActivityFull(Guid activityId) { throw new NotImplementedException(); }
-        public void UpdateFile(Guid fileId, Guid activityId, string fileName, string contentType, Stream stream) { throw new NotImplementedException(); }
         /// <summary>
         /// The activities posted between start and end (UTC) that the signed-in account may read, newest first.
         /// </summary>

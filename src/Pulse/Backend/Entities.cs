@@ -97,5 +97,15 @@ namespace Pulse.Backend
         public int Version { get; set; }
         public object FileProcesingStatus { get; set; }
         public string ProcessingStatusText { get; set; }
+        public string FileName { get; set; }
+        public long Size { get; set; }
+        public DateTime CreatedUtc { get; set; }
+    }
+
+    public enum FileProcessingStatus
+    {
+        Completed,
+        Pending,
+        Failed,
     }
 }

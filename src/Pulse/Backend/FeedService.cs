@@ -309,16 +309,6 @@ namespace Pulse.Backend
                 database.Execute("UPDATE Page SET Name = @p1, Description = @p2, ExternalKey = @p3 WHERE Id = @p0", page.Id, title ?? url, description, externalKey);
             }
         }
-        public Guid CreateImage(byte[] data) { throw new NotImplementedException(); }
-        public Guid CreateFile(Stream stream, string fileName, string contentType) { throw new NotImplementedException(); }
-        public Guid CreateVideo(Stream stream, string fileName, string contentType) { throw new NotImplementedException(); }
-        public VideoRow GetVideo(Guid videoId, long? start, long? end, object x) { throw new NotImplementedException(); }
-        public System.Drawing.Bitmap GetImage(Guid streamId, Guid imageId) { throw new NotImplementedException(); }
-        public void SetAccountAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
-        public void SetPageAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
-        public void SetListAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
-        public FileCdnInfo GetFileCdnInfo(Guid fileId) { throw new NotImplementedException(); }
-        public IEnumerable<FileVersionRecord> ListFileVersionsByfileId(Guid fileId) { throw new NotImplementedException(); }
         public FollowerStats GetPageFollowerStats(Guid pageId) { throw new NotImplementedException(); }
         public ListFollowerStats GetListFollowerStats(Guid listId) { throw new NotImplementedException(); }
         public List<SuggestedFeed> ListNewSuggestedFeed() { throw new NotImplementedException(); }

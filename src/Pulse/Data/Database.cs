@@ -84,7 +84,11 @@ namespace Pulse.Data
             return (string)Scalar("SELECT Value FROM Setting WHERE Name = @p0", name);
         }
 
-        public FeedRow GetFeed(Guid feedId, bool? x) { throw new NotImplementedException(); }
+        public FeedRow GetFeed(Guid feedId, bool? x)
+        {
+            var rows = Query("SELECT FeedId, EntityTypeId FROM Feed WHERE FeedId = @p0", reader => new FeedRow { Id = new Guid((string)reader["FeedId"]), EntityTypeId = new Guid((string)reader["EntityTypeId"]) }, feedId);
+            return rows.Count == 0 ? null : rows[0];
+        }
 
         private static SqliteCommand createCommand(SqliteConnection connection, string sql, object[] args)
         {

@@ -208,3 +208,42 @@ CREATE TABLE Mention (
     FeedId TEXT NOT NULL,
     PRIMARY KEY (ActivityId, FeedId)
 );
+
+-- Uploaded images (CreateImage and the cropped avatars); Size in bytes.
+CREATE TABLE Image (
+    Id TEXT NOT NULL PRIMARY KEY,
+    Data BLOB NOT NULL,
+    Size INTEGER NOT NULL,
+    CreatedUtc DATETIME NOT NULL
+);
+
+-- Files and videos: a linked file has the Url of its source, a data file its uploads in FileVersion; a video may have a
+-- thumbnail (Image).
+CREATE TABLE File (
+    Id TEXT NOT NULL PRIMARY KEY,
+    FileName TEXT NOT NULL,
+    Url TEXT,
+    ThumbImageId TEXT
+);
+
+-- The uploads of a data file from Version 0 on; Size in bytes; ProcessingStatus 0 Completed, 1 Pending, 2 Failed (video
+-- encoding); CdnId: the CDN the version was put on.
+CREATE TABLE FileVersion (
+    FileId TEXT NOT NULL,
+    Version INTEGER NOT NULL,
+    FileName TEXT NOT NULL,
+    ContentType TEXT,
+    Data BLOB NOT NULL,
+    Size INTEGER NOT NULL,
+    CreatedUtc DATETIME NOT NULL,
+    CdnId TEXT,
+    ProcessingStatus INTEGER NOT NULL DEFAULT 0,
+    ProcessingStatusText TEXT,
+    PRIMARY KEY (FileId, Version)
+);
+
+-- The avatar image of an account, page or tag (StreamId: the id of the account, page or list).
+CREATE TABLE Avatar (
+    StreamId TEXT NOT NULL PRIMARY KEY,
+    ImageId TEXT NOT NULL
+);

@@ -20,7 +20,7 @@ namespace Pulse.Web
             Access = new AccessService(database);
             Reports = new ReportService();
             Notifications = new NotificationService();
-            Files = new FileService();
+            Files = new FileService(database);
             Logs = new LogService(database);
         }
 
