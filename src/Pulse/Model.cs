@@ -361,6 +361,8 @@ namespace Pulse
     public enum EntityListViewType
     {
         New,
+        Top,
+        Following,
     }
 
     public enum NotificationFilter

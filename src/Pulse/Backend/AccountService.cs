@@ -99,7 +99,6 @@ namespace Pulse.Backend
             return database.Scalar("SELECT 1 FROM GroupMember m JOIN SecurityGroup g ON g.GroupId = m.GroupId WHERE m.AccountId = @p0 AND g.CanViewPublicContent = 1", accountId) != null;
         }
 
-        public bool CanCreateSystems() { throw new NotImplementedException(); }
         /// <summary>
         /// The most followed people whom the signed-in user does not follow yet.
         /// </summary>
@@ -137,7 +136,6 @@ namespace Pulse.Backend
         {
             return database.Query("SELECT Name FROM Badge WHERE AccountId = @p0 ORDER BY AwardedUtc", reader => (string)reader["Name"], account.Id);
         }
-        public object GetOrgChart(Account account) { throw new NotImplementedException(); }
 
         public Group GetGroup(Guid groupId)
         {
@@ -149,9 +147,6 @@ namespace Pulse.Backend
             return queryGroups("ORDER BY Name");
         }
 
-        public object GetMyNotificationSetting() { throw new NotImplementedException(); }
-        public bool AccountIsSyncronized(Account account) { throw new NotImplementedException(); }
-        public System.Security.Cryptography.X509Certificates.X509Certificate2 GetSystemCertificate(SystemAccount account) { throw new NotImplementedException(); }
 
         /// <summary>
         /// The site's root certificate (row Root of table Certificate), or null when the site has none.
@@ -221,11 +216,6 @@ namespace Pulse.Backend
             get { return Pulse.Web.Backend.Current.Settings.GetSettings().AccountSyncTaskPeriod; }
         }
 
-        public List<UserAccount> FindUsers(string searchText, out int total, bool a, bool? b = null, bool c = false, int take = 10, int skip = 0) { throw new NotImplementedException(); }
-        public List<UserAccount> ListUsers(out int total, EntityListViewType viewType, bool a, bool b, bool c, int take, int skip) { throw new NotImplementedException(); }
-        public List<SystemAccount> FindSystems(string searchText, out int total, int take = 10, int skip = 0) { throw new NotImplementedException(); }
-        public List<SystemAccount> ListSystems(out int total, EntityListViewType viewType, int take, int skip) { throw new NotImplementedException(); }
-        public FollowerStats GetAccountFollowerStats(Guid accountId, bool x) { throw new NotImplementedException(); }
 
         private List<Account> accounts(string accountIdsSql, params object[] args)
         {

@@ -45,6 +45,7 @@ namespace Pulse.Backend
     public class ExpertiseEntry
     {
         public object User { get; set; }
+        public int Posts { get; set; }
     }
 
     public class ClientApp

@@ -153,9 +153,6 @@ namespace Pulse.Backend
             return database.Query("SELECT Name, Url FROM FileSource WHERE FeedId = @p0 ORDER BY Name",
                 reader => new FileSource { Name = (string)reader["Name"], Url = (string)reader["Url"] }, feed.FeedId);
         }
-        public object GetTotalBrowsablePageCount(object x, string y) { throw new NotImplementedException(); }
-        public bool CanCreatePages() { throw new NotImplementedException(); }
-        public bool CanCreateLists() { throw new NotImplementedException(); }
         /// <summary>
         /// The pages that the account (else the signed-in one) may contribute to.
         /// </summary>
@@ -231,7 +228,6 @@ namespace Pulse.Backend
             var parentFeedId = database.Scalar("SELECT ParentFeedId FROM Page WHERE FeedId = @p0", feedId) as string;
             return parentFeedId == null ? null : GetFeed(new Guid(parentFeedId));
         }
-        public object GetFeedSource(Guid feedFilterId) { throw new NotImplementedException(); }
         /// <summary>
         /// The number of pages under the stream, by entity type.
         /// </summary>
@@ -279,13 +275,7 @@ namespace Pulse.Backend
         public IEnumerable<DirectMessage> ListDirectMessages(Guid conversationId) { throw new NotImplementedException(); }
         public void UpdateLastReadMessage(Conversation conversation, long sequence) { throw new NotImplementedException(); }
         public IEnumerable<Conversation> ListConversations(bool x) { throw new NotImplementedException(); }
-        public DomainSecurity GetDomainSecurity(IFeed feed) { throw new NotImplementedException(); }
-        public Access GetStreamAccess(IHasFeed stream) { throw new NotImplementedException(); }
-        public bool IsPublic(Account account) { throw new NotImplementedException(); }
         public bool IsPublic(IFeedFilter filter) { throw new NotImplementedException(); }
-        public bool IsSystemFeed(Guid feedId) { throw new NotImplementedException(); }
-        public object GetListParent(ListSummary list) { throw new NotImplementedException(); }
-        public object ListListChildren(ListSummary list) { throw new NotImplementedException(); }
         /// <summary>
         /// The page of the external key (else of the URL) gets the title, description and URL; a new one is placed under the
         /// parent account, with the parent's access.
@@ -319,17 +309,12 @@ namespace Pulse.Backend
         public void SetListAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
         public FileCdnInfo GetFileCdnInfo(Guid fileId) { throw new NotImplementedException(); }
         public IEnumerable<FileVersionRecord> ListFileVersionsByfileId(Guid fileId) { throw new NotImplementedException(); }
-        public FollowerStats GetPageFollowerStats(Guid pageId) { throw new NotImplementedException(); }
-        public ListFollowerStats GetListFollowerStats(Guid listId) { throw new NotImplementedException(); }
         public List<SuggestedFeed> ListNewSuggestedFeed() { throw new NotImplementedException(); }
         public SuggestedFeed GetSuggestedFeed(Guid id) { throw new NotImplementedException(); }
         public void MarkSuggestedFeedAsRead(Guid suggestedFeedId, Guid accountId) { throw new NotImplementedException(); }
         public List<UserAccount> ListUserFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
         public List<PageSummary> ListPageFollowingForAccount(Guid accountId, bool x, bool y = false) { throw new NotImplementedException(); }
         public List<ListSummary> ListListFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
-        public List<PageSummary> FindPages(string searchText, Account context, out int total, int take, int skip, EntityListViewType viewType = EntityListViewType.New) { throw new NotImplementedException(); }
-        public List<ListSummary> FindLists(string searchText, out int total, Guid? accountId = null, int take = 10, int skip = 0) { throw new NotImplementedException(); }
-        public List<ListSummary> ListLists(out int total, EntityListViewType viewType, int take, int skip) { throw new NotImplementedException(); }
         public List<Subscription> ListMySubscriptions() { throw new NotImplementedException(); }
         public object ListListFollowersForPhrase(string phrase) { throw new NotImplementedException(); }
         public List<ListSummary> ListListFollowersForAccount(Account account) { throw new NotImplementedException(); }

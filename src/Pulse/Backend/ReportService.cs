@@ -30,6 +30,5 @@ namespace Pulse.Backend
         public List<Activity> GetMostCommentedLinkShares(DateTime start, DateTime end) { throw new NotImplementedException(); }
         public List<WordStatistic> GetTrendingWords(DateTime start, DateTime end) { throw new NotImplementedException(); }
         public List<StorageUsage> GetStorageUsageByDate(DateTime start, DateTime end) { throw new NotImplementedException(); }
-        public IEnumerable<ExpertiseEntry> GetExpertsByTag(string tag) { throw new NotImplementedException(); }
     }
 }

@@ -208,3 +208,27 @@ CREATE TABLE Mention (
     FeedId TEXT NOT NULL,
     PRIMARY KEY (ActivityId, FeedId)
 );
+
+-- Who manages whom (the org chart).
+CREATE TABLE Manager (
+    AccountId TEXT NOT NULL PRIMARY KEY,
+    ManagerId TEXT NOT NULL
+);
+
+-- Users who get no notifications by e-mail (Email 0).
+CREATE TABLE NotificationSetting (
+    AccountId TEXT NOT NULL PRIMARY KEY,
+    Email INTEGER NOT NULL
+);
+
+-- The domain security provider (of the settings) that decides which sites may embed a system's streams.
+CREATE TABLE DomainSecurity (
+    FeedId TEXT NOT NULL PRIMARY KEY,
+    DomainSecurityProviderId TEXT NOT NULL
+);
+
+-- The URL that the activities of a feed filter come from.
+CREATE TABLE FeedSource (
+    FeedFilterId TEXT NOT NULL PRIMARY KEY,
+    Url TEXT NOT NULL
+);

@@ -1,0 +1,6 @@
+<%@ Page Language="C#" MasterPageFile="~/Views/Shared/FullWidth.master" Inherits="System.Web.Mvc.ViewPage" %>
+<asp:Content ContentPlaceHolderID="MainContent" runat="server">
+    <h1>Followers of <a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/activities") %>"><%: ViewData["Name"] %></a></h1>
+    <% if ((bool)ViewData["IsFollowing"]) { %><p>You follow it.</p><% } %>
+    <% if (ViewData["CanEdit"] as bool? == true) { %><a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/settings") %>">Settings</a><% } %>
+</asp:Content>
