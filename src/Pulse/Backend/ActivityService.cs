@@ -25,7 +25,6 @@ namespace Pulse.Backend
         }
         public NotificationSet ListPreviousNotifications(NotificationFilter filter, string previousKey, int pageSize) { throw new NotImplementedException(); }
         public NotificationSet ListRecentNotifications(NotificationFilter filter, string sinceKey = null, int pageSize = 20) { throw new NotImplementedException(); }
-        public long GetUnreadNotificationCount() { throw new NotImplementedException(); }
         public bool HasNewNotifications(string sinceKey) { throw new NotImplementedException(); }
         public long CountNewActivitiesFromFeedView(Guid viewId, string sinceKey, ActivityFilter filter) { throw new NotImplementedException(); }
         public long CountNewActivitiesFromSubscriptions(Account account, string sinceKey, ActivityFilter filter) { throw new NotImplementedException(); }

@@ -146,7 +146,7 @@ namespace Pulse.Backend
         }
         public ListDetail GetList(Guid listId)
         {
-            return findList("WHERE Id = @p0", listId);
+            return withMembers(findList("WHERE Id = @p0", listId));
         }
         public object ListFileSourcesByFeed(IFeed feed)
         {
@@ -266,7 +266,6 @@ namespace Pulse.Backend
             }
             return node;
         }
-        public IEnumerable<TreeNode<ListSummary>> GetTreeNodes(IHasFeed stream) { throw new NotImplementedException(); }
         /// <summary>
         /// The tags that the account's activities mention most.
         /// </summary>
@@ -278,7 +277,6 @@ namespace Pulse.Backend
         public Conversation GetConversation(Guid conversationId) { throw new NotImplementedException(); }
         public IEnumerable<DirectMessage> ListDirectMessages(Guid conversationId) { throw new NotImplementedException(); }
         public void UpdateLastReadMessage(Conversation conversation, long sequence) { throw new NotImplementedException(); }
-        public IEnumerable<Conversation> ListConversations(bool x) { throw new NotImplementedException(); }
         public DomainSecurity GetDomainSecurity(IFeed feed) { throw new NotImplementedException(); }
         public Access GetStreamAccess(IHasFeed stream) { throw new NotImplementedException(); }
         public bool IsPublic(Account account) { throw new NotImplementedException(); }
@@ -319,30 +317,10 @@ namespace Pulse.Backend
         public void SetListAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
         public FileCdnInfo GetFileCdnInfo(Guid fileId) { throw new NotImplementedException(); }
         public IEnumerable<FileVersionRecord> ListFileVersionsByfileId(Guid fileId) { throw new NotImplementedException(); }
-        public FollowerStats GetPageFollowerStats(Guid pageId) { throw new NotImplementedException(); }
-        public ListFollowerStats GetListFollowerStats(Guid listId) { throw new NotImplementedException(); }
-        public List<SuggestedFeed> ListNewSuggestedFeed() { throw new NotImplementedException(); }
-        public SuggestedFeed GetSuggestedFeed(Guid id) { throw new NotImplementedException(); }
-        public void MarkSuggestedFeedAsRead(Guid suggestedFeedId, Guid accountId) { throw new NotImplementedException(); }
-        public List<UserAccount> ListUserFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
-        public List<PageSummary> ListPageFollowingForAccount(Guid accountId, bool x, bool y = false) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
         public List<PageSummary> FindPages(string searchText, Account context, out int total, int take, int skip, EntityListViewType viewType = EntityListViewType.New) { throw new NotImplementedException(); }
         public List<ListSummary> FindLists(string searchText, out int total, Guid? accountId = null, int take = 10, int skip = 0) { throw new NotImplementedException(); }
         public List<ListSummary> ListLists(out int total, EntityListViewType viewType, int take, int skip) { throw new NotImplementedException(); }
-        public List<Subscription> ListMySubscriptions() { throw new NotImplementedException(); }
-        public object ListListFollowersForPhrase(string phrase) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowersForAccount(Account account) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowersForPage(Guid pageId) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowersForPage(PageSummary page) { throw new NotImplementedException(); }
-        public object ListUserFollowersForAccount(Account account) { throw new NotImplementedException(); }
-        public object ListUserFollowersForPage(PageSummary page) { throw new NotImplementedException(); }
-        public object ListUserFollowersForList(ListSummary list) { throw new NotImplementedException(); }
-        public bool HasSearchSubscription(string phrase) { throw new NotImplementedException(); }
-        public object ListSearchSubscriptions(Guid accountId) { throw new NotImplementedException(); }
         public object GetListListsByActivityId(Guid activityId) { throw new NotImplementedException(); }
-        public object GetListSummaryByName(string name) { throw new NotImplementedException(); }
-        public object GetListSummaryExpertiseByAccount(Guid accountId) { throw new NotImplementedException(); }
 
         private Page findPage(string clause, params object[] args)
         {

@@ -208,3 +208,31 @@ CREATE TABLE Mention (
     FeedId TEXT NOT NULL,
     PRIMARY KEY (ActivityId, FeedId)
 );
+
+-- Tags hold streams (ListDetail.Feeds): the accounts and pages a tag holds are its membership.
+CREATE TABLE ListFeed (
+    ListId TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    PRIMARY KEY (ListId, FeedId)
+);
+
+-- Search phrases that an account or a tag (SubscriberId: AccountId or List Id) follows.
+CREATE TABLE SearchSubscription (
+    Id TEXT NOT NULL PRIMARY KEY,
+    SubscriberId TEXT NOT NULL,
+    Phrase TEXT NOT NULL COLLATE NOCASE
+);
+
+-- Streams suggested to the members of a group (a suggestion: the rows of one Id), and the accounts that have read a suggestion.
+CREATE TABLE SuggestedFeed (
+    Id TEXT NOT NULL,
+    GroupId TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    PRIMARY KEY (Id, FeedId)
+);
+
+CREATE TABLE SuggestedFeedRead (
+    SuggestedFeedId TEXT NOT NULL,
+    AccountId TEXT NOT NULL,
+    PRIMARY KEY (SuggestedFeedId, AccountId)
+);

@@ -4,3 +4,12 @@
     <p><% foreach (var badge in (IEnumerable<string>)ViewData["Badges"]) { %><span class="badge"><%: badge %></span> <% } %></p>
     <% Html.RenderPartial("ActivityList"); %>
 </asp:Content>
+<asp:Content ContentPlaceHolderID="LeftContent" runat="server"><% Html.RenderAction("MyNav", "Fragments"); %></asp:Content>
+<asp:Content ContentPlaceHolderID="RightContent" runat="server">
+    <% var account = (Account)ViewData["Account"]; %>
+    <% Html.RenderAction("AccountFeedSubscription", "Fragments", new { stream = account }); %>
+    <% Html.RenderAction("KnowsAbout", "Fragments", new { accountId = account.Id }); %>
+    <% Html.RenderAction("ChromelessListMembership", "Fragments", new { streamId = account.FeedId }); %>
+    <% Html.RenderAction("Followers", "Fragments", new { feedId = account.FeedId }); %>
+    <% Html.RenderAction("Following", "Fragments", new { streamId = account.FeedId }); %>
+</asp:Content>

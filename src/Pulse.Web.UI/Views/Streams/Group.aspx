@@ -7,3 +7,10 @@
     <% if (ViewData["EmailAddress"] != null) { %><p><%: ViewData["EmailAddress"] %></p><% } %>
     <% Html.RenderPartial("ActivityList"); %>
 </asp:Content>
+<asp:Content ContentPlaceHolderID="LeftContent" runat="server"><% Html.RenderAction("MyNav", "Fragments"); %></asp:Content>
+<asp:Content ContentPlaceHolderID="RightContent" runat="server">
+    <% var page = (PageSummary)ViewData["Page"]; %>
+    <% Html.RenderAction("PageFeedSubscription", "Fragments", new { stream = page }); %>
+    <% Html.RenderAction("ChromelessListMembership", "Fragments", new { streamId = page.FeedId }); %>
+    <% Html.RenderAction("Followers", "Fragments", new { feedId = page.FeedId }); %>
+</asp:Content>

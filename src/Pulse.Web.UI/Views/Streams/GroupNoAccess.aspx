@@ -3,3 +3,4 @@
     <h1><%: ((PageSummary)ViewData["Page"]).Name %></h1>
     <p>Only the members of this group can read it.</p>
 </asp:Content>
+<asp:Content ContentPlaceHolderID="LeftContent" runat="server"><% Html.RenderAction("MyNav", "Fragments"); %></asp:Content>

@@ -4,6 +4,10 @@
     <% Html.RenderPartial("ActivityList"); %>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="RightContent" runat="server">
+    <% var list = (ListSummary)ViewData["List"]; %>
+    <% Html.RenderAction("ListSubscription", "Fragments", new { list }); %>
+    <% Html.RenderAction("Followers", "Fragments", new { feedId = list.FeedId }); %>
+    <% Html.RenderAction("Following", "Fragments", new { streamId = list.FeedId }); %>
     <% var node = (Nordetra.TreeNode<ListSummary>)ViewData["CurrentTreeNode"]; %>
     <% if (node.Parent != null) { %>
         <h3>in <a href="<%= Url.Content("~/streams/" + node.Parent.Value.FeedId + "/activities") %>"><%: node.Parent.Value.Name %></a></h3>
@@ -16,3 +20,4 @@
         <p><a href="<%= Url.Content("~/streams/" + account.FeedId + "/activities") %>"><%: account.DisplayName %></a></p>
     <% } %>
 </asp:Content>
+<asp:Content ContentPlaceHolderID="LeftContent" runat="server"><% Html.RenderAction("MyNav", "Fragments"); %></asp:Content>

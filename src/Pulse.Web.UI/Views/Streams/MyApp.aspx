@@ -3,3 +3,4 @@
     <h1><%: ((Pulse.Backend.ClientApp)Model).Name %></h1>
     <% Html.RenderPartial("ActivityList"); %>
 </asp:Content>
+<asp:Content ContentPlaceHolderID="LeftContent" runat="server"><% Html.RenderAction("MyNav", "Fragments"); %></asp:Content>
