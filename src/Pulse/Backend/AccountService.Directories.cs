@@ -35,16 +35,6 @@ namespace Pulse.Backend
             return directory(DatabaseConstants.EntityTypes.System, "1 = 1", viewType, take, skip, out total).OfType<SystemAccount>().ToList();
         }
 
-        /// <summary>
-        /// The account's top-level posts, the people following it and the streams it follows.
-        /// </summary>
-        public FollowerStats GetAccountFollowerStats(Guid accountId, bool own)
-        {
-            return database.Query("SELECT (SELECT COUNT(*) FROM Activity WHERE PostedById = a.AccountId AND ParentId IS NULL), (SELECT COUNT(*) FROM Subscription WHERE FeedId = a.FeedId), " +
-                "(SELECT COUNT(*) FROM Subscription WHERE AccountId = a.AccountId) FROM Account a WHERE a.AccountId = @p0",
-                reader => new FollowerStats { Updates = Convert.ToInt32(reader[0]), Followers = Convert.ToInt32(reader[1]), Following = Convert.ToInt32(reader[2]) }, accountId).FirstOrDefault();
-        }
-
         public bool CanCreateSystems()
         {
             return PulseContext.Current.SecurityContext.IsAdministrator;

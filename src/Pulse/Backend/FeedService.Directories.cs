@@ -65,22 +65,6 @@ namespace Pulse.Backend
             return PulseContext.Current.SecurityContext.CanViewPublicContent;
         }
 
-        public FollowerStats GetPageFollowerStats(Guid pageId)
-        {
-            return database.Query("SELECT (SELECT COUNT(*) FROM Activity WHERE FeedId = p.FeedId AND ParentId IS NULL), (SELECT COUNT(*) FROM Subscription WHERE FeedId = p.FeedId) FROM Page p WHERE p.Id = @p0",
-                reader => new PageFollowerStats(Convert.ToInt32(reader[0]), Convert.ToInt32(reader[1]), 0), pageId).FirstOrDefault();
-        }
-
-        /// <summary>
-        /// A tag's updates are the activities posted to it or mentioning it.
-        /// </summary>
-        public ListFollowerStats GetListFollowerStats(Guid listId)
-        {
-            return database.Query("SELECT (SELECT COUNT(*) FROM Activity WHERE ParentId IS NULL AND (FeedId = l.FeedId OR Id IN (SELECT ActivityId FROM Mention WHERE FeedId = l.FeedId))), " +
-                "(SELECT COUNT(*) FROM Subscription WHERE FeedId = l.FeedId) FROM List l WHERE l.Id = @p0",
-                reader => new ListFollowerStats { Updates = Convert.ToInt32(reader[0]), Followers = Convert.ToInt32(reader[1]) }, listId).FirstOrDefault();
-        }
-
         /// <summary>
         /// Who may reach the stream: a group or an account with its level for each FeedAccess row.
         /// </summary>

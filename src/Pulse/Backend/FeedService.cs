@@ -146,7 +146,7 @@ namespace Pulse.Backend
         }
         public ListDetail GetList(Guid listId)
         {
-            return findList("WHERE Id = @p0", listId);
+            return withMembers(findList("WHERE Id = @p0", listId));
         }
         public object ListFileSourcesByFeed(IFeed feed)
         {
@@ -262,7 +262,6 @@ namespace Pulse.Backend
             }
             return node;
         }
-        public IEnumerable<TreeNode<ListSummary>> GetTreeNodes(IHasFeed stream) { throw new NotImplementedException(); }
         /// <summary>
         /// The tags that the account's activities mention most.
         /// </summary>
@@ -274,7 +273,6 @@ namespace Pulse.Backend
         public Conversation GetConversation(Guid conversationId) { throw new NotImplementedException(); }
         public IEnumerable<DirectMessage> ListDirectMessages(Guid conversationId) { throw new NotImplementedException(); }
         public void UpdateLastReadMessage(Conversation conversation, long sequence) { throw new NotImplementedException(); }
-        public IEnumerable<Conversation> ListConversations(bool x) { throw new NotImplementedException(); }
         public bool IsPublic(IFeedFilter filter) { throw new NotImplementedException(); }
         /// <summary>
         /// The page of the external key (else of the URL) gets the title, description and URL; a new one is placed under the
@@ -299,25 +297,7 @@ namespace Pulse.Backend
                 database.Execute("UPDATE Page SET Name = @p1, Description = @p2, ExternalKey = @p3 WHERE Id = @p0", page.Id, title ?? url, description, externalKey);
             }
         }
-        public List<SuggestedFeed> ListNewSuggestedFeed() { throw new NotImplementedException(); }
-        public SuggestedFeed GetSuggestedFeed(Guid id) { throw new NotImplementedException(); }
-        public void MarkSuggestedFeedAsRead(Guid suggestedFeedId, Guid accountId) { throw new NotImplementedException(); }
-        public List<UserAccount> ListUserFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
-        public List<PageSummary> ListPageFollowingForAccount(Guid accountId, bool x, bool y = false) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
-        public List<Subscription> ListMySubscriptions() { throw new NotImplementedException(); }
-        public object ListListFollowersForPhrase(string phrase) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowersForAccount(Account account) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowersForPage(Guid pageId) { throw new NotImplementedException(); }
-        public List<ListSummary> ListListFollowersForPage(PageSummary page) { throw new NotImplementedException(); }
-        public object ListUserFollowersForAccount(Account account) { throw new NotImplementedException(); }
-        public object ListUserFollowersForPage(PageSummary page) { throw new NotImplementedException(); }
-        public object ListUserFollowersForList(ListSummary list) { throw new NotImplementedException(); }
-        public bool HasSearchSubscription(string phrase) { throw new NotImplementedException(); }
-        public object ListSearchSubscriptions(Guid accountId) { throw new NotImplementedException(); }
         public object GetListListsByActivityId(Guid activityId) { throw new NotImplementedException(); }
-        public object GetListSummaryByName(string name) { throw new NotImplementedException(); }
-        public object GetListSummaryExpertiseByAccount(Guid accountId) { throw new NotImplementedException(); }
 
         private Page findPage(string clause, params object[] args)
         {

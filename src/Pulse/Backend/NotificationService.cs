@@ -12,6 +12,5 @@ namespace Pulse.Backend
 {
     public partial class NotificationService
     {
-        public object ListUnreadNotificationsByClient() { throw new NotImplementedException(); }
     }
 }

@@ -271,3 +271,31 @@ CREATE TABLE FeedSource (
     FeedFilterId TEXT NOT NULL PRIMARY KEY,
     Url TEXT NOT NULL
 );
+
+-- Tags hold streams (ListDetail.Feeds): the accounts and pages a tag holds are its membership.
+CREATE TABLE ListFeed (
+    ListId TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    PRIMARY KEY (ListId, FeedId)
+);
+
+-- Search phrases that an account or a tag (SubscriberId: AccountId or List Id) follows.
+CREATE TABLE SearchSubscription (
+    Id TEXT NOT NULL PRIMARY KEY,
+    SubscriberId TEXT NOT NULL,
+    Phrase TEXT NOT NULL COLLATE NOCASE
+);
+
+-- Streams suggested to the members of a group (a suggestion: the rows of one Id), and the accounts that have read a suggestion.
+CREATE TABLE SuggestedFeed (
+    Id TEXT NOT NULL,
+    GroupId TEXT NOT NULL,
+    FeedId TEXT NOT NULL,
+    PRIMARY KEY (Id, FeedId)
+);
+
+CREATE TABLE SuggestedFeedRead (
+    SuggestedFeedId TEXT NOT NULL,
+    AccountId TEXT NOT NULL,
+    PRIMARY KEY (SuggestedFeedId, AccountId)
+);
