@@ -60,7 +60,6 @@ namespace Pulse.Backend
         {
             return ListActivities("a.Id IN (SELECT ActivityId FROM Mention WHERE FeedId = @p2)", "a.PostedUtc DESC", filter, skip, pageSize, account.FeedId);
         }
-        public ActivitySet ListActivitiesByAuthor(Account account, ActivityFilter filter, QuestionsActivityView questionFilter, TaskFilter taskFilter, int skip) { throw new NotImplementedException(); }
         /// <summary>
         /// The activities posted to the tag or mentioning it.
         /// </summary>

@@ -95,6 +95,8 @@ namespace Pulse.Backend
     public class FileVersionRecord
     {
         public int Version { get; set; }
+        public string FileName { get; set; }
+        public DateTime CreatedUtc { get; set; }
         public object FileProcesingStatus { get; set; }
         public string ProcessingStatusText { get; set; }
     }

@@ -282,7 +282,6 @@ namespace Pulse.Backend
         public DomainSecurity GetDomainSecurity(IFeed feed) { throw new NotImplementedException(); }
         public Access GetStreamAccess(IHasFeed stream) { throw new NotImplementedException(); }
         public bool IsPublic(Account account) { throw new NotImplementedException(); }
-        public bool IsPublic(IFeedFilter filter) { throw new NotImplementedException(); }
         public bool IsSystemFeed(Guid feedId) { throw new NotImplementedException(); }
         public object GetListParent(ListSummary list) { throw new NotImplementedException(); }
         public object ListListChildren(ListSummary list) { throw new NotImplementedException(); }
@@ -312,13 +311,10 @@ namespace Pulse.Backend
         public Guid CreateImage(byte[] data) { throw new NotImplementedException(); }
         public Guid CreateFile(Stream stream, string fileName, string contentType) { throw new NotImplementedException(); }
         public Guid CreateVideo(Stream stream, string fileName, string contentType) { throw new NotImplementedException(); }
-        public VideoRow GetVideo(Guid videoId, long? start, long? end, object x) { throw new NotImplementedException(); }
         public System.Drawing.Bitmap GetImage(Guid streamId, Guid imageId) { throw new NotImplementedException(); }
         public void SetAccountAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
         public void SetPageAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
         public void SetListAvatar(System.Drawing.Bitmap image, Guid streamId) { throw new NotImplementedException(); }
-        public FileCdnInfo GetFileCdnInfo(Guid fileId) { throw new NotImplementedException(); }
-        public IEnumerable<FileVersionRecord> ListFileVersionsByfileId(Guid fileId) { throw new NotImplementedException(); }
         public FollowerStats GetPageFollowerStats(Guid pageId) { throw new NotImplementedException(); }
         public ListFollowerStats GetListFollowerStats(Guid listId) { throw new NotImplementedException(); }
         public List<SuggestedFeed> ListNewSuggestedFeed() { throw new NotImplementedException(); }
@@ -340,7 +336,6 @@ namespace Pulse.Backend
         public object ListUserFollowersForList(ListSummary list) { throw new NotImplementedException(); }
         public bool HasSearchSubscription(string phrase) { throw new NotImplementedException(); }
         public object ListSearchSubscriptions(Guid accountId) { throw new NotImplementedException(); }
-        public object GetListListsByActivityId(Guid activityId) { throw new NotImplementedException(); }
         public object GetListSummaryByName(string name) { throw new NotImplementedException(); }
         public object GetListSummaryExpertiseByAccount(Guid accountId) { throw new NotImplementedException(); }
 

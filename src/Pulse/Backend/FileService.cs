@@ -12,7 +12,5 @@ namespace Pulse.Backend
 {
     public partial class FileService
     {
-        public File Get(Guid fileId, bool x) { throw new NotImplementedException(); }
-        public object ListFileVersions(Guid fileId) { throw new NotImplementedException(); }
     }
 }

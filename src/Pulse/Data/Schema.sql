@@ -208,3 +208,24 @@ CREATE TABLE Mention (
     FeedId TEXT NOT NULL,
     PRIMARY KEY (ActivityId, FeedId)
 );
+
+-- Files (issue 9's minimal form, for the fragments; issue 12 keeps files): Url of a linked file, CdnId of the CDN a file
+-- went to, ThumbImageId of a video's thumbnail.
+CREATE TABLE File (
+    Id TEXT NOT NULL PRIMARY KEY,
+    FileName TEXT NOT NULL,
+    Url TEXT,
+    CdnId TEXT,
+    ThumbImageId TEXT
+);
+
+-- The versions of a file, 0 the first; a video's encoding status (ProcessingStatus, ProcessingStatusText).
+CREATE TABLE FileVersion (
+    FileId TEXT NOT NULL,
+    Version INTEGER NOT NULL,
+    FileName TEXT NOT NULL,
+    CreatedUtc DATETIME NOT NULL,
+    ProcessingStatus INTEGER NOT NULL DEFAULT 0,
+    ProcessingStatusText TEXT,
+    PRIMARY KEY (FileId, Version)
+);

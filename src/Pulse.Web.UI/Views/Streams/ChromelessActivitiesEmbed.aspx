@@ -3,6 +3,6 @@
 <html>
 <head><meta charset="utf-8" /><title>Pulse</title></head>
 <body>
-    <% Html.RenderPartial("ActivityList"); %>
+    <% Html.RenderAction("ActivitySet", "Fragments", new { streamId = "my".Equals(ViewData["PostToStreamId"]) ? PulseContext.Current.FeedContext.MyFeed.FeedId : ViewData["PostToStreamId"] }); %>
 </body>
 </html>

@@ -5,5 +5,5 @@
         <p>in <a href="<%= Url.Content("~/streams/" + ViewData["ParentStreamId"] + "/activities") %>"><%: ViewData["ParentName"] %></a></p>
     <% } %>
     <% if (ViewData["EmailAddress"] != null) { %><p><%: ViewData["EmailAddress"] %></p><% } %>
-    <% Html.RenderPartial("ActivityList"); %>
+    <% Html.RenderAction("ActivitySet", "Fragments", new { streamId = ViewData["PostToStreamId"], view = ViewData["View"] ?? ActivityView.Personal, filter = ViewData["Filter"], viewId = ViewData["ViewId"] }); %>
 </asp:Content>

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" MasterPageFile="~/Views/Shared/ThreeColumn.master" Inherits="System.Web.Mvc.ViewPage" %>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h1>My stream</h1>
-    <% Html.RenderPartial("ActivityList"); %>
+    <% Html.RenderAction("ActivitySet", "Fragments", new { streamId = ViewData["PostToStreamId"], view = ViewData["View"] ?? ActivityView.Personal, filter = ViewData["Filter"], viewId = ViewData["ViewId"] }); %>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="RightContent" runat="server">
     <h3>My groups</h3>

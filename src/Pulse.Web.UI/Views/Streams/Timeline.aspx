@@ -4,5 +4,5 @@
     <p><% foreach (var range in new[] { "today", "lastWeek", "lastMonth", "lastYear" }) { %>
         <a href="<%= Url.Content("~/streams/TimelineFragment?dateRange=" + range) %>"><%: range %></a>
     <% } %></p>
-    <% Html.RenderPartial("ActivityList"); %>
+    <% Html.RenderPartial("~/Views/Fragments/ActivitySet.ascx", Model); %>
 </asp:Content>

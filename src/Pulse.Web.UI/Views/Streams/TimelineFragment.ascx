@@ -1,2 +1,2 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
-<% Html.RenderPartial("ActivityList"); %>
+<% Html.RenderPartial("~/Views/Fragments/ActivitySet.ascx", Model); %>

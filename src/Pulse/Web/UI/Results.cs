@@ -50,6 +50,15 @@ namespace Pulse.Web.UI
 
     public static class JsUtility
     {
-        public static object GetVideoEmbedUrl(string videoUrl, int maxWidth) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The embed markup (16:9, maxWidth wide) of a YouTube or Vimeo video page, built from its URL; null for other URLs.
+        /// </summary>
+        public static object GetVideoEmbedUrl(string videoUrl, int maxWidth)
+        {
+            var youTube = Regex.Match(videoUrl ?? "", @"^https?://(?:www\.|m\.)?(?:youtube\.com/watch\?(?:.*&)?v=|youtu\.be/)([\w-]+)");
+            var vimeo = Regex.Match(videoUrl ?? "", @"^https?://(?:www\.)?vimeo\.com/(\d+)");
+            var source = youTube.Success ? "https://www.youtube.com/embed/" + youTube.Groups[1].Value : vimeo.Success ? "https://player.vimeo.com/video/" + vimeo.Groups[1].Value : null;
+            return source == null ? null : string.Format("<iframe width=\"{0}\" height=\"{1}\" src=\"{2}\" frameborder=\"0\" allowfullscreen></iframe>", maxWidth, maxWidth * 9 / 16, source);
+        }
     }
 }

@@ -1,0 +1,9 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Pulse.ActivitySet>" %>
+<table class="files">
+<% if (ViewData["SkipHeader"] == null) { %><tr><th>File</th><th>Activity</th><th>Posted by</th></tr><% } %>
+<% foreach (ShareFileActivity file in Model.Activities) { %>
+    <tr><td><a href="<%= Url.Content("~/Fragments/filelink?fileId=" + file.FileId + "&streamId=" + file.To.FeedId) %>"><%: file.FileName %></a></td>
+        <td><a href="<%= Url.Content("~/streams/" + file.To.FeedId + "/activities/" + file.Id) %>"><%: file.Text %></a></td><td><%: file.PostedBy.DisplayName %></td></tr>
+<% } %>
+</table>
+<% Html.RenderPartial("ActivitySetMore", Model); %>

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
