@@ -93,7 +93,7 @@ namespace Pulse.Tests
 
             var files = new FileService(site.Database);
             Assert.Equal("c.txt", Assert.IsType<DataFile>(files.Get(new Guid(fileId), false)).FileName);
-            Assert.Equal(new[] { "0 a.txt 2", "1 b.txt 1", "2 c.txt 1" }, ((System.Collections.Generic.IEnumerable<FileVersionRecord>)files.ListFileVersions(new Guid(fileId))).Select(v => v.Version + " " + v.FileName + " " + v.Size));
+            Assert.Equal(new[] { "2 c.txt 1", "1 b.txt 1", "0 a.txt 2" }, ((System.Collections.Generic.IEnumerable<FileVersionRecord>)files.ListFileVersions(new Guid(fileId))).Select(v => v.Version + " " + v.FileName + " " + v.Size));
             Assert.Equal("c.txt", site.Database.Scalar("SELECT FileName FROM Activity WHERE Id = @p0", activityId));
             Assert.Null(new FeedService(site.Database).GetFileCdnInfo(new Guid(fileId)).CdnId);
             var linkId = Guid.NewGuid();

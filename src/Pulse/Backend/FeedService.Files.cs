@@ -91,7 +91,7 @@ namespace Pulse.Backend
 
         public IEnumerable<FileVersionRecord> ListFileVersionsByfileId(Guid fileId)
         {
-            return database.Query("SELECT Version, FileName, Size, CreatedUtc, ProcessingStatus, ProcessingStatusText FROM FileVersion WHERE FileId = @p0 ORDER BY Version", reader => new FileVersionRecord
+            return database.Query("SELECT Version, FileName, Size, CreatedUtc, ProcessingStatus, ProcessingStatusText FROM FileVersion WHERE FileId = @p0 ORDER BY Version DESC", reader => new FileVersionRecord
             {
                 Version = Convert.ToInt32(reader["Version"]),
                 FileName = (string)reader["FileName"],

@@ -273,7 +273,6 @@ namespace Pulse.Backend
         public Conversation GetConversation(Guid conversationId) { throw new NotImplementedException(); }
         public IEnumerable<DirectMessage> ListDirectMessages(Guid conversationId) { throw new NotImplementedException(); }
         public void UpdateLastReadMessage(Conversation conversation, long sequence) { throw new NotImplementedException(); }
-        public bool IsPublic(IFeedFilter filter) { throw new NotImplementedException(); }
         /// <summary>
         /// The page of the external key (else of the URL) gets the title, description and URL; a new one is placed under the
         /// parent account, with the parent's access.
@@ -297,7 +296,6 @@ namespace Pulse.Backend
                 database.Execute("UPDATE Page SET Name = @p1, Description = @p2, ExternalKey = @p3 WHERE Id = @p0", page.Id, title ?? url, description, externalKey);
             }
         }
-        public object GetListListsByActivityId(Guid activityId) { throw new NotImplementedException(); }
 
         private Page findPage(string clause, params object[] args)
         {
