@@ -267,6 +267,7 @@ namespace Pulse
     {
         public Guid Id { get; set; }
         public int UnreadMessages { get; set; }
+        public List<Account> With { get; set; }
     }
 
     public class SearchSubscription
@@ -441,6 +442,20 @@ namespace Pulse
 
     public class NotificationSet
     {
+        public List<Notification> Notifications { get; set; }
+        public string SinceKey { get; set; }
+        public string PreviousKey { get; set; }
+    }
+
+    public class Notification
+    {
+        public Guid Id { get; set; }
+        public long Sequence { get; set; }
+        public NotificationType Type { get; set; }
+        public string Text { get; set; }
+        public string Url { get; set; }
+        public DateTime CreatedUtc { get; set; }
+        public bool IsRead { get; set; }
     }
 
     public enum ReportPeriod

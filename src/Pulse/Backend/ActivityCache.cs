@@ -29,7 +29,6 @@ namespace Pulse.Backend
         {
             return database.Query(activityColumns + "WHERE a.Id = @p0", readActivity, activityId).FirstOrDefault();
         }
-        public object FindActivities(Account account, string keyword) { throw new NotImplementedException(); }
         public ActivitySet ListActivitiesFromFeedView(FeedView view, ActivityFilter filter, TaskFilter taskFilter, int skip)
         {
             return ListActivities("a.FeedId IN (SELECT FeedId FROM FeedViewFeed WHERE FeedViewId = @p2)", "a.PostedUtc DESC", filter, skip, pageSize, view.Id);

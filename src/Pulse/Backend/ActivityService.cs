@@ -13,7 +13,6 @@ namespace Pulse.Backend
     public partial class ActivityService
     {
         public ActivityCache Cache { get; set; }
-        public void ClearNotification(Guid notificationId, bool x) { throw new NotImplementedException(); }
         public Activity GetActivityFull(Guid activityId) { throw new NotImplementedException(); }
         public void UpdateFile(Guid fileId, Guid activityId, string fileName, string contentType, Stream stream) { throw new NotImplementedException(); }
         /// <summary>
@@ -23,16 +22,10 @@ namespace Pulse.Backend
         {
             return Cache.ListActivities("a.PostedUtc BETWEEN @p2 AND @p3", "a.PostedUtc DESC", ActivityFilter.None, 0, -1, start, end);
         }
-        public NotificationSet ListPreviousNotifications(NotificationFilter filter, string previousKey, int pageSize) { throw new NotImplementedException(); }
-        public NotificationSet ListRecentNotifications(NotificationFilter filter, string sinceKey = null, int pageSize = 20) { throw new NotImplementedException(); }
-        public long GetUnreadNotificationCount() { throw new NotImplementedException(); }
-        public bool HasNewNotifications(string sinceKey) { throw new NotImplementedException(); }
         public long CountNewActivitiesFromFeedView(Guid viewId, string sinceKey, ActivityFilter filter) { throw new NotImplementedException(); }
         public long CountNewActivitiesFromSubscriptions(Account account, string sinceKey, ActivityFilter filter) { throw new NotImplementedException(); }
         public long CountNewActivitiesForStream(ListSummary list, string sinceKey, ActivityFilter filter) { throw new NotImplementedException(); }
         public long CountNewActivitiesForFeedFilter(IFeedFilter filter, string sinceKey, ActivityFilter activityFilter) { throw new NotImplementedException(); }
         public long CountNewAccountActivitiesFromMentions(Guid streamId, string sinceKey, ActivityFilter filter) { throw new NotImplementedException(); }
-        public object FindQuestions(string searchText) { throw new NotImplementedException(); }
-        public object FindFiles(string searchText, Account context, out int total, int take, int skip) { throw new NotImplementedException(); }
     }
 }

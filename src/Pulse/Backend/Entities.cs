@@ -68,6 +68,9 @@ namespace Pulse.Backend
     public class DirectMessage
     {
         public long Sequence { get; set; }
+        public Account PostedBy { get; set; }
+        public DateTime PostedUtc { get; set; }
+        public string Text { get; set; }
     }
 
     public class FeedView : FeedViewSummary

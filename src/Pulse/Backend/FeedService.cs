@@ -275,10 +275,6 @@ namespace Pulse.Backend
             return database.Query(listColumns + "WHERE FeedId IN (SELECT m.FeedId FROM Mention m JOIN Activity a ON a.Id = m.ActivityId WHERE a.PostedById = @p0 GROUP BY m.FeedId ORDER BY COUNT(*) DESC LIMIT 5)",
                 readList, accountId);
         }
-        public Conversation GetConversation(Guid conversationId) { throw new NotImplementedException(); }
-        public IEnumerable<DirectMessage> ListDirectMessages(Guid conversationId) { throw new NotImplementedException(); }
-        public void UpdateLastReadMessage(Conversation conversation, long sequence) { throw new NotImplementedException(); }
-        public IEnumerable<Conversation> ListConversations(bool x) { throw new NotImplementedException(); }
         public DomainSecurity GetDomainSecurity(IFeed feed) { throw new NotImplementedException(); }
         public Access GetStreamAccess(IHasFeed stream) { throw new NotImplementedException(); }
         public bool IsPublic(Account account) { throw new NotImplementedException(); }
@@ -327,8 +323,6 @@ namespace Pulse.Backend
         public List<UserAccount> ListUserFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
         public List<PageSummary> ListPageFollowingForAccount(Guid accountId, bool x, bool y = false) { throw new NotImplementedException(); }
         public List<ListSummary> ListListFollowingForAccount(Guid accountId) { throw new NotImplementedException(); }
-        public List<PageSummary> FindPages(string searchText, Account context, out int total, int take, int skip, EntityListViewType viewType = EntityListViewType.New) { throw new NotImplementedException(); }
-        public List<ListSummary> FindLists(string searchText, out int total, Guid? accountId = null, int take = 10, int skip = 0) { throw new NotImplementedException(); }
         public List<ListSummary> ListLists(out int total, EntityListViewType viewType, int take, int skip) { throw new NotImplementedException(); }
         public List<Subscription> ListMySubscriptions() { throw new NotImplementedException(); }
         public object ListListFollowersForPhrase(string phrase) { throw new NotImplementedException(); }

@@ -12,7 +12,5 @@ namespace Pulse.Backend
 {
     public partial class NotificationService
     {
-        public void SendActivityNotification(NotificationType type, Account account, Activity activity) { throw new NotImplementedException(); }
-        public object ListUnreadNotificationsByClient() { throw new NotImplementedException(); }
     }
 }

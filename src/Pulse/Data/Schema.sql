@@ -208,3 +208,31 @@ CREATE TABLE Mention (
     FeedId TEXT NOT NULL,
     PRIMARY KEY (ActivityId, FeedId)
 );
+
+-- Direct messages: the members of each conversation, with the Sequence of the last message each has read.
+CREATE TABLE ConversationMember (
+    ConversationId TEXT NOT NULL,
+    AccountId TEXT NOT NULL,
+    LastReadSequence INTEGER NOT NULL DEFAULT 0,
+    PRIMARY KEY (ConversationId, AccountId)
+);
+
+CREATE TABLE DirectMessage (
+    Sequence INTEGER PRIMARY KEY AUTOINCREMENT,
+    ConversationId TEXT NOT NULL,
+    PostedById TEXT NOT NULL,
+    PostedUtc DATETIME NOT NULL,
+    Text TEXT NOT NULL
+);
+
+-- A user's notifications (Type: NotificationType); Url is the site-relative address of what it is about.
+CREATE TABLE Notification (
+    Sequence INTEGER PRIMARY KEY AUTOINCREMENT,
+    Id TEXT NOT NULL UNIQUE,
+    AccountId TEXT NOT NULL,
+    Type INTEGER NOT NULL,
+    Text TEXT NOT NULL,
+    Url TEXT NOT NULL,
+    CreatedUtc DATETIME NOT NULL,
+    IsRead INTEGER NOT NULL DEFAULT 0
+);

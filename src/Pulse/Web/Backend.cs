@@ -19,7 +19,7 @@ namespace Pulse.Web
             Activities = new ActivityService { Cache = new ActivityCache(database) };
             Access = new AccessService(database);
             Reports = new ReportService();
-            Notifications = new NotificationService();
+            Notifications = new NotificationService(database);
             Files = new FileService();
             Logs = new LogService(database);
         }
