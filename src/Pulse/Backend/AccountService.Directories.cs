@@ -17,7 +17,7 @@ namespace Pulse.Backend
         /// </summary>
         public List<UserAccount> FindUsers(string searchText, out int total, bool a, bool? b = null, bool c = false, int take = 10, int skip = 0)
         {
-            return directory(DatabaseConstants.EntityTypes.User, "(a.DisplayName LIKE @p2 OR a.EmailAddress LIKE @p2)", EntityListViewType.New, take, skip, out total, "%" + searchText + "%").OfType<UserAccount>().ToList();
+            return directory(DatabaseConstants.EntityTypes.User, "(a.DisplayName LIKE @p2 OR a.EmailAddress LIKE @p2)", EntityListViewType.New, take, skip, out total, FeedService.Like(searchText)).OfType<UserAccount>().ToList();
         }
 
         public List<UserAccount> ListUsers(out int total, EntityListViewType viewType, bool a, bool b, bool c, int take, int skip)
@@ -27,7 +27,7 @@ namespace Pulse.Backend
 
         public List<SystemAccount> FindSystems(string searchText, out int total, int take = 10, int skip = 0)
         {
-            return directory(DatabaseConstants.EntityTypes.System, "a.DisplayName LIKE @p2", EntityListViewType.New, take, skip, out total, "%" + searchText + "%").OfType<SystemAccount>().ToList();
+            return directory(DatabaseConstants.EntityTypes.System, "a.DisplayName LIKE @p2", EntityListViewType.New, take, skip, out total, FeedService.Like(searchText)).OfType<SystemAccount>().ToList();
         }
 
         public List<SystemAccount> ListSystems(out int total, EntityListViewType viewType, int take, int skip)

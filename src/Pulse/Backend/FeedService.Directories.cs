@@ -39,12 +39,7 @@ namespace Pulse.Backend
         public List<PageSummary> FindPages(string searchText, Account context, out int total, int take, int skip, EntityListViewType viewType = EntityListViewType.New)
         {
             return Directory(database, "Page", "Page", "Name LIKE @p1 AND (IsBrowsable = 1 OR FeedId IN (" + ReachableFeeds(2, AccessLevel.Read) + "))", viewType, take, skip, out total,
-                (clause, args) => findPages(clause, args), "%" + searchText + "%", context == null ? Guid.Empty : context.Id).ToList<PageSummary>();
-        }
-
-        public List<ListSummary> FindLists(string searchText, out int total, Guid? accountId = null, int take = 10, int skip = 0)
-        {
-            return lists("Name LIKE @p1", EntityListViewType.New, take, skip, out total, "%" + searchText + "%");
+                (clause, args) => findPages(clause, args), Like(searchText), context == null ? Guid.Empty : context.Id).ToList<PageSummary>();
         }
 
         public List<ListSummary> ListLists(out int total, EntityListViewType viewType, int take, int skip)

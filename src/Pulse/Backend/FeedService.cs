@@ -270,9 +270,6 @@ namespace Pulse.Backend
             return database.Query(listColumns + "WHERE FeedId IN (SELECT m.FeedId FROM Mention m JOIN Activity a ON a.Id = m.ActivityId WHERE a.PostedById = @p0 GROUP BY m.FeedId ORDER BY COUNT(*) DESC LIMIT 5)",
                 readList, accountId);
         }
-        public Conversation GetConversation(Guid conversationId) { throw new NotImplementedException(); }
-        public IEnumerable<DirectMessage> ListDirectMessages(Guid conversationId) { throw new NotImplementedException(); }
-        public void UpdateLastReadMessage(Conversation conversation, long sequence) { throw new NotImplementedException(); }
         /// <summary>
         /// The page of the external key (else of the URL) gets the title, description and URL; a new one is placed under the
         /// parent account, with the parent's access.
