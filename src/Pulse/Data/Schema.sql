@@ -208,3 +208,6 @@ CREATE TABLE Mention (
     FeedId TEXT NOT NULL,
     PRIMARY KEY (ActivityId, FeedId)
 );
+
+-- The bytes of the file or image that a ShareFile or ShareImage activity stores (the storage usage report).
+ALTER TABLE Activity ADD COLUMN Size INTEGER;

@@ -6,7 +6,7 @@ using Pulse.Web.UI;
 using Pulse.Web.UI.Entities;
 
 namespace Pulse.Web.UI.Views.Reports {
-	public partial class MostLikedAccountsReportResults : System.Web.UI.UserControl {
+	public partial class MostLikedAccountsReportResults : System.Web.Mvc.ViewUserControl {
 		protected void Page_Load( object sender, EventArgs e ) {
 
 		}

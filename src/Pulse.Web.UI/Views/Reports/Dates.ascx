@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
+<% var family = ((string)ViewContext.RouteData.Values["action"]).Replace("ReportResults", "");
+   var separator = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator;
+   string start = ((string)ViewData["StartDate"] ?? "").Replace(separator, "/"), end = ((string)ViewData["EndDate"] ?? "").Replace(separator, "/"); %>
+<% if (start != "") { %><form action="<%= Url.Action(family + "ReportResults") %>"><input type="hidden" name="accountId" value="<%= ViewData["AccountFeedId"] %>" />
+<input name="startDate" value="<%= start %>" /> - <input name="endDate" value="<%= end %>" /> <input type="submit" value="Show" /></form><% } %>
+<a href="<%= Url.Action(family + "Export", new { accountId = ViewData["AccountId"], startDate = start, endDate = end, ajax = "true" }) %>">Export</a>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
+<% Html.RenderPartial("Activities"); %>

@@ -1,0 +1,2 @@
+<%@ Page Language="C#" MasterPageFile="~/Views/Shared/FullWidth.master" Inherits="Pulse.Web.UI.HashViewPage" %>
+<asp:Content ContentPlaceHolderID="MainContent" runat="server"><h1>Most liked activities</h1><% Html.RenderPartial("MostLikedActivitiesReportResults"); %></asp:Content>
