@@ -52,4 +52,26 @@ namespace Pulse.Tests
             Assert.Contains("Pulse for developers", site.GetText("/developers?ajax=true"));
         }
     }
+
+    [CollectionDefinition("Fresh site")]
+    public class FreshSiteCollection : ICollectionFixture<Site>
+    {
+    }
+
+    [Collection("Fresh site")]
+    public class CaseTests
+    {
+        private readonly Site site;
+
+        public CaseTests(Site site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void LowercaseUrlsFindTheirViews()
+        {
+            Assert.Contains("Upgrading", site.GetText("/error/upgrading?ajax=true"));
+        }
+    }
 }
