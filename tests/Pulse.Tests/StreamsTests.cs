@@ -245,6 +245,16 @@ namespace Pulse.Tests
             post(team, member, "team news");
             var client = signIn(member);
             Assert.Contains("team news", get(client, stream(team)));
+            site.Database.Execute("UPDATE Page SET EmailAddress = 'team' WHERE FeedId = @p0", team);
+            site.ConfigureWith("\"NotificationEmailConfig\":{\"PageCanHaveAddress\":true,\"PageAddressPrefix\":\"pulse+\",\"PageAddressSuffix\":\"@example.com\"}");
+            try
+            {
+                Assert.Contains("pulse+team@example.com", get(client, stream(team)));
+            }
+            finally
+            {
+                site.Configure(Site.Builtin);
+            }
             notFound(client, stream(Guid.NewGuid()));
         }
 

@@ -15,7 +15,10 @@ namespace Pulse.Backend
         public bool PageCanHaveAddress { get; set; }
         public string PageAddressPrefix { get; set; }
         public string PageAddressSuffix { get; set; }
-        public System.Net.Mail.MailAddress GetPageAddress(string emailAddress) { throw new NotImplementedException(); }
+        public System.Net.Mail.MailAddress GetPageAddress(string emailAddress)
+        {
+            return new System.Net.Mail.MailAddress(PageAddressPrefix + emailAddress + PageAddressSuffix);
+        }
     }
 
     public class CdnConfig
