@@ -143,6 +143,7 @@ namespace Pulse.Tests
             Person employee = person("starter"), customer = person("customer", false);
             Assert.Equal("/streams/" + employee.FeedId + "/activities?view=topNews", get(signIn(employee), "/streams/start"));
             Assert.Equal("/streams/" + customer.FeedId + "/activities?view=personal", get(signIn(customer), "/streams/start"));
+            Assert.StartsWith("/Login", site.Get("/streams/start?ajax=true").Headers.Location.OriginalString);
         }
 
         [Fact]

@@ -236,7 +236,7 @@ namespace Pulse.Web.UI.Controllers
 
         public ActionResult Start()
         {
-            if (PulseContext.Current.SecurityContext == null)
+            if (PulseContext.Current.SecurityContext == null || PulseContext.Current.SecurityContext.IsAnonymous)
             {
                 throw new HttpException(401, "Unauthorized");
             }
