@@ -78,7 +78,7 @@
             } else {
                 send('GET', appRoot + 'streams/start?ajax=true', null, function (xhr) {
                     var start = xhr.responseText.trim().replace(/^\/+/, '');
-                    if (xhr.status === 200 && start) location.hash = '#!' + start;
+                    if (xhr.status === 200 && start && start.charAt(0) !== '<') location.hash = '#!' + start;
                     else handle(xhr);
                 });
             }
