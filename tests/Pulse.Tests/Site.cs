@@ -9,6 +9,8 @@ using Pulse.Backend;
 using Pulse.Data;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Pulse.Tests
 {
     /// <summary>
