@@ -153,7 +153,7 @@ namespace Pulse.Backend
         /// </summary>
         public System.Security.Cryptography.X509Certificates.X509Certificate2 GetRootCertificate()
         {
-            var data = Pulse.Web.Backend.Current.Database.Scalar("SELECT Data FROM Certificate WHERE Name = 'Root'") as byte[];
+            var data = database.Scalar("SELECT Data FROM Certificate WHERE Name = 'Root'") as byte[];
             return data == null ? null : new System.Security.Cryptography.X509Certificates.X509Certificate2(data);
         }
 

@@ -25,7 +25,7 @@ namespace Pulse.Backend
                 condition += " AND " + table + ".FeedId IN (SELECT FeedId FROM Subscription WHERE AccountId = @p0)";
             total = Convert.ToInt32(database.Scalar("SELECT COUNT(*) FROM " + from + " WHERE " + condition, args));
             return query("WHERE " + condition + " ORDER BY " + (view == EntityListViewType.Top ? "(SELECT COUNT(*) FROM Subscription s WHERE s.FeedId = " + table + ".FeedId) DESC" : table + ".rowid DESC") +
-                " LIMIT " + take + " OFFSET " + take * skip, args);
+                Limit(take, skip), args);
         }
 
         public object GetTotalBrowsablePageCount(object context, string searchText)
