@@ -338,6 +338,22 @@ namespace Pulse.Tests
         }
 
         [Fact]
+        public void EmbedFramesTheStreamInEmbedMode()
+        {
+            var me = person("framer");
+            var html = get(signIn(me), "/embed/streams/" + me.FeedId + "/chromelessactivities?filter=Files");
+            Assert.Contains("<iframe src=\"/streams/" + me.FeedId + "/chromelessactivities?filter=Files&amp;mode=embed\"", html);
+        }
+
+        [Fact]
+        public void AnonymousStreamRequestsGoToSignIn()
+        {
+            var closed = group("closed group");
+            Assert.Contains("window.open('/Login', '_top')", get(site.Client, stream(closed)));
+            Assert.EndsWith("/Login", location(site.Client, "/streams/" + closed + "/chromelessactivities?mode=embed"));
+        }
+
+        [Fact]
         public void LocateFindsPeopleAndTags()
         {
             var me = person("locator");

@@ -33,6 +33,7 @@ namespace Pulse.Backend
 
         public List<AccountActivityStatistic> GetAccountActivityByDate(Guid accountId, DateTime start, DateTime end, ReportPeriod period)
         {
+            demandAdministrator();
             var name = Pulse.Web.Backend.Current.Accounts.GetAccount(accountId).DisplayName;
             return byPeriod(start, end, period, " AND a.PostedById = @p2", false, (day, count) => statistic(name, count, day), accountId);
         }

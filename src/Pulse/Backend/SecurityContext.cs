@@ -3,32 +3,30 @@ using System;
 namespace Pulse.Backend
 {
     /// <summary>
-    /// The account that makes the request, or none for an anonymous request.
+    /// The account that makes the request; an anonymous request has an empty account (and feed) of its own.
     /// </summary>
     public class SecurityContext
     {
         public SecurityContext(Account account)
         {
-            Account = account;
+            IsAnonymous = account == null;
+            Account = account ?? new Account();
         }
 
         public Account Account { get; private set; }
         public Account RequestSigner { get; set; }
         public bool IsAdministrator { get; set; }
 
-        public bool IsAnonymous
-        {
-            get { return Account == null; }
-        }
+        public bool IsAnonymous { get; private set; }
 
         public bool CanViewPublicContent
         {
-            get { return Account != null && Pulse.Web.Backend.Current.Accounts.CanViewPublicContent(Account); }
+            get { return !IsAnonymous && Pulse.Web.Backend.Current.Accounts.CanViewPublicContent(Account); }
         }
 
         public bool Is(IFeed feed)
         {
-            return Account != null && feed != null && feed.FeedId == Account.FeedId;
+            return !IsAnonymous && feed != null && feed.FeedId == Account.FeedId;
         }
     }
 

@@ -33,7 +33,7 @@ namespace Pulse.Web.Modules
                 account = Backend.Current.Accounts.GetAccount(accountId);
             }
             var securityContext = new SecurityContext(account) { IsAdministrator = account != null && Backend.Current.Accounts.IsAdministrator(account) };
-            return new PulseContext(securityContext, new FeedContext(account == null ? null : Backend.Current.Feeds.GetFeed(account.FeedId)));
+            return new PulseContext(securityContext, new FeedContext(account == null ? new Feed() : Backend.Current.Feeds.GetFeed(account.FeedId)));
         }
     }
 }
