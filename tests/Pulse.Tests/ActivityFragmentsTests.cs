@@ -179,6 +179,17 @@ namespace Pulse.Tests
         }
 
         [Fact]
+        public void PersonalTasksLinkToTheirStreamAndKeepTheView()
+        {
+            User me = user("lead"), other = user("member");
+            add("Subscription (AccountId, FeedId)", me.Id, other.Feed);
+            var task = post(other.Feed, other, "review", "Task");
+            var tasks = set(signIn(me), me.Feed + "&view=Personal&filter=Tasks");
+            Assert.Contains("/Fragments/edit/" + other.Feed + "?activityId=" + task, tasks);
+            Assert.Contains("view=Personal&viewId=&filter=Tasks", tasks);
+        }
+
+        [Fact]
         public void RecentActivitySetCountCountsWhatIsNewer()
         {
             User me = user("counter"), other = user("poster"), customer = user("customer", false);

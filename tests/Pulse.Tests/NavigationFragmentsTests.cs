@@ -86,7 +86,7 @@ namespace Pulse.Tests
             add("FeedViewFeed", view, team);
             add("ClientApp", app, "Nav app", "http://app.example");
             contains(get(me.Client, "/streams/my"), "view=TopNews", "viewid=" + view, team + "/activities\">n10navteam", "appid=" + app, "Messages (0)", "Notifications (0)");
-            Assert.Contains("class=\"selected\"><a href=\"/streams/my/activities?view=" + view + "&filter=Files", get(me.Client, "/streams/my/activities?view=" + view + "&filter=files"));
+            Assert.Contains("class=\"selected\"><a href=\"/streams/my/activities?view=personal&viewid=" + view + "&filter=Files", get(me.Client, "/streams/my/activities?view=personal&viewid=" + view + "&filter=files"));
         }
 
         [Fact]

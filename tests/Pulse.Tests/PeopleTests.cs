@@ -149,6 +149,16 @@ namespace Pulse.Tests
         }
 
         [Fact]
+        public void FollowerPagesListThePeople()
+        {
+            Guid me = person("listed"), fan = person("fan");
+            add("Subscription (AccountId, FeedId)", fan, site.FeedOf(me));
+            var client = signIn(me);
+            get(client, "/streams/" + site.FeedOf(me) + "/followers", "\">fan" + unique + "</a></li>");
+            get(client, "/streams/" + site.FeedOf(fan) + "/following", "\">listed" + unique + "</a></li>");
+        }
+
+        [Fact]
         public void CreationFormsOfferTheDefaultAccess()
         {
             Guid me = person("creator"), admin = person("admin");

@@ -310,6 +310,32 @@ namespace Pulse.Tests
         }
 
         [Fact]
+        public void DetailPagesShowEveryAnswerAndComment()
+        {
+            var me = person("answerer");
+            var question = post(me.FeedId, me, "why?", "Question");
+            post(me.FeedId, me, "because", "Answer", question);
+            post(me.FeedId, me, "and so", "Answer", question);
+            var news = post(me.FeedId, me, "news");
+            for (int i = 0; i < 4; i++)
+                post(me.FeedId, me, "remark" + i, "Comment", news);
+            var client = signIn(me);
+            contains(get(client, "/streams/question?questionId=" + question), "2 comments", "because", "and so");
+            contains(get(client, stream(me.FeedId) + "/" + news), "4 comments", "remark0", "remark3");
+        }
+
+        [Fact]
+        public void MyRssListsThePersonalStream()
+        {
+            Person me = person("reader"), other = person("writer");
+            add("Subscription (AccountId, FeedId)", me.Id, other.FeedId);
+            post(other.FeedId, other, "followed news");
+            var rss = signIn(me).GetAsync("/streams/my/rss").Result;
+            Assert.Equal("application/rss+xml", rss.Content.Headers.ContentType.MediaType);
+            Assert.Contains("<description>followed news</description>", rss.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
         public void TimelineShowsEachDateRange()
         {
             var me = person("historian");

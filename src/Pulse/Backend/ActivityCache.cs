@@ -16,7 +16,7 @@ namespace Pulse.Backend
         private const int pageSize = 20;
         private const string activityColumns = "SELECT a.*, f.Name AS FeedName, f.EntityTypeId, f.Url, " +
             "(SELECT COUNT(*) FROM Activity c WHERE c.ParentId = a.Id AND c.Type = 'Like') AS Likes, " +
-            "(SELECT COUNT(*) FROM Activity c WHERE c.ParentId = a.Id AND c.Type = 'Comment') AS Comments " +
+            "(SELECT COUNT(*) FROM Activity c WHERE c.ParentId = a.Id AND c.Type IN ('Comment', 'Answer')) AS Comments " +
             "FROM Activity a JOIN Feed f ON f.FeedId = a.FeedId ";
         private readonly Database database;
 

@@ -5,10 +5,10 @@
     <li<%= view.Equals(ViewData["View"]) ? " class=\"selected\"" : "" %>><a href="<%= Url.Content("~/streams/my/activities?view=" + view) %>"><%: view %></a></li>
 <% } %>
 </ul>
-<% if (ViewData["View"] != null) { %>
+<% if (ViewData["View"] != null) { var viewId = ViewData["ViewId"] ?? Request["viewid"]; %>
 <ul class="filters">
 <% foreach (ActivityFilter filter in Enum.GetValues(typeof(ActivityFilter))) { %>
-    <li<%= filter.Equals(ViewData["Filter"]) ? " class=\"selected\"" : "" %>><a href="<%= Url.Content("~/streams/my/activities?view=" + (ViewData["ViewId"] ?? ViewData["View"]) + "&filter=" + filter) %>"><%: filter %></a></li>
+    <li<%= filter.Equals(ViewData["Filter"]) ? " class=\"selected\"" : "" %>><a href="<%= Url.Content("~/streams/my/activities?view=" + (viewId != null ? "personal&viewid=" + viewId : ViewData["View"]) + "&filter=" + filter) %>"><%: filter %></a></li>
 <% } %>
 </ul>
 <% } %>

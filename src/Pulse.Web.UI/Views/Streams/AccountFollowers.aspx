@@ -2,4 +2,5 @@
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h1>Followers of <a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/activities") %>"><%: ViewData["Name"] %></a></h1>
     <% if (ViewData["CanEdit"] as bool? == true) { %><a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/settings") %>">Settings</a><% } %>
+    <% Html.RenderAction("Followers", "Fragments", new { feedId = ((Account)ViewData["Account"]).FeedId }); %>
 </asp:Content>

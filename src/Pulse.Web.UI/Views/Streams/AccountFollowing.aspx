@@ -2,4 +2,5 @@
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h1>Followed by <a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/activities") %>"><%: ViewData["Name"] %></a></h1>
     <% if (ViewData["CanEdit"] as bool? == true) { %><a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/settings") %>">Settings</a><% } %>
+    <% Html.RenderAction("Following", "Fragments", new { streamId = ((Account)ViewData["Account"]).FeedId }); %>
 </asp:Content>

@@ -5,5 +5,6 @@
     <p><%: Model.Text %></p>
     <% var topLevel = Model as TopLevelActivity; if (topLevel != null) { %>
         <p><%: topLevel.TotalLikes %> likes, <%: topLevel.TotalComments %> comments</p>
+        <% Html.RenderAction("Comments", "Fragments", new { activityId = Model.Id, showAll = true }); %>
     <% } %>
 </div>

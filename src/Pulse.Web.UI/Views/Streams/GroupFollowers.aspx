@@ -3,4 +3,5 @@
     <h1>Followers of <a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/activities") %>"><%: ViewData["Name"] %></a></h1>
     <% if ((bool)ViewData["IsFollowing"]) { %><p>You follow it.</p><% } %>
     <% if (ViewData["CanEdit"] as bool? == true) { %><a href="<%= Url.Content("~/streams/" + ViewData["StreamId"] + "/settings") %>">Settings</a><% } %>
+    <% Html.RenderAction("Followers", "Fragments", new { feedId = ((PageSummary)ViewData["Page"]).FeedId }); %>
 </asp:Content>
