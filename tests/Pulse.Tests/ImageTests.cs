@@ -99,6 +99,10 @@ namespace Pulse.Tests
             var linkId = Guid.NewGuid();
             site.Database.Execute("INSERT INTO File (Id, FileName, Url) VALUES (@p0, 'l.doc', 'http://files.example/l.doc')", linkId);
             Assert.Equal("http://files.example/l.doc", Assert.IsType<LinkedFile>(files.Get(linkId, false)).Url);
+            site.Database.Execute("INSERT INTO NotificationSetting (AccountId, Email) VALUES (@p0, 0)", owner);
+            id(client, "uploadfile", "fileId", "d.txt", new byte[] { 5 }, "fileId", fileId, "activityId", activityId.ToString());
+            Assert.Equal(1, mails());
+            Assert.Equal(2L, site.Database.Scalar("SELECT COUNT(*) FROM Notification WHERE AccountId = @p0", owner));
         }
 
         [Fact]

@@ -6,7 +6,7 @@ using Pulse.Data;
 namespace Pulse.Backend
 {
     /// <summary>
-    /// Notifications of users: stored per account (keyed by their Sequence) and sent to the account's e-mail address.
+    /// Notifications of users: stored per account (keyed by their Sequence) and sent to the account's e-mail address unless its setting says no.
     /// </summary>
     public partial class NotificationService
     {
@@ -24,7 +24,7 @@ namespace Pulse.Backend
             var url = "streams/" + activity.To.FeedId + "/activities/" + activity.Id;
             var id = Guid.NewGuid();
             database.Execute("INSERT INTO Notification (Id, AccountId, Type, Text, Url, CreatedUtc) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", id, account.Id, (int)type, text, url, DateTime.UtcNow);
-            if (string.IsNullOrEmpty(account.EmailAddress))
+            if (string.IsNullOrEmpty(account.EmailAddress) || database.Scalar("SELECT 1 FROM NotificationSetting WHERE AccountId = @p0 AND Email = 0", account.Id) != null)
                 return;
             var message = new System.Net.Mail.MailMessage();
             message.To.Add(account.EmailAddress);

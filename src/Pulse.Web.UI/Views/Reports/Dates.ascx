@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
-<% var family = ((string)ViewContext.RouteData.Values["action"]).Replace("ReportResults", "");
+<% var family = System.Text.RegularExpressions.Regex.Replace((string)ViewContext.RouteData.Values["action"], "ReportResults", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
    var separator = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator;
    string start = ((string)ViewData["StartDate"] ?? "").Replace(separator, "/"), end = ((string)ViewData["EndDate"] ?? "").Replace(separator, "/"); %>
 <% if (start != "") { %><form action="<%= Url.Action(family + "ReportResults") %>"><input type="hidden" name="accountId" value="<%= ViewData["AccountFeedId"] %>" />
