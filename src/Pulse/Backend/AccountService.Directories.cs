@@ -59,11 +59,19 @@ namespace Pulse.Backend
         }
 
         /// <summary>
-        /// Whether the signed-in user gets his notifications by e-mail (yes unless table NotificationSetting says no).
+        /// Whether the signed-in user gets his notifications by e-mail.
         /// </summary>
         public object GetMyNotificationSetting()
         {
-            return database.Scalar("SELECT 1 FROM NotificationSetting WHERE AccountId = @p0 AND Email = 0", PulseContext.Current.SecurityContext.Account.Id) == null;
+            return GetNotificationSetting(PulseContext.Current.SecurityContext.Account.Id);
+        }
+
+        /// <summary>
+        /// Whether the account gets its notifications by e-mail (yes unless table NotificationSetting says no).
+        /// </summary>
+        public bool GetNotificationSetting(Guid accountId)
+        {
+            return database.Scalar("SELECT 1 FROM NotificationSetting WHERE AccountId = @p0 AND Email = 0", accountId) == null;
         }
 
         /// <summary>

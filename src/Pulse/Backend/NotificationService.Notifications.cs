@@ -24,7 +24,7 @@ namespace Pulse.Backend
             var url = "streams/" + activity.To.FeedId + "/activities/" + activity.Id;
             var id = Guid.NewGuid();
             database.Execute("INSERT INTO Notification (Id, AccountId, Type, Text, Url, CreatedUtc) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", id, account.Id, (int)type, text, url, DateTime.UtcNow);
-            if (string.IsNullOrEmpty(account.EmailAddress) || database.Scalar("SELECT 1 FROM NotificationSetting WHERE AccountId = @p0 AND Email = 0", account.Id) != null)
+            if (string.IsNullOrEmpty(account.EmailAddress) || !new AccountService(database).GetNotificationSetting(account.Id))
                 return;
             var message = new System.Net.Mail.MailMessage();
             message.To.Add(account.EmailAddress);
