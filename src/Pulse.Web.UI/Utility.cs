@@ -58,6 +58,9 @@ namespace Pulse.Web.UI {
 
 			Guid sourceId;
 			if( string.Compare( id, "my", StringComparison.InvariantCultureIgnoreCase ) == 0 ) {
+				if( PulseContext.Current.SecurityContext.IsAnonymous ) {
+					throw new HttpException( 403, "Forbidden" );
+				}
 				sourceId = PulseContext.Current.FeedContext.MyFeed.FeedId;
 			} else {
 				if( !Guid.TryParse( id, out sourceId ) ) {

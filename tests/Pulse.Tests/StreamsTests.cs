@@ -375,8 +375,10 @@ namespace Pulse.Tests
         public void AnonymousStreamRequestsGoToSignIn()
         {
             var closed = group("closed group");
-            Assert.Contains("window.open('/Login', '_top')", get(site.Client, stream(closed)));
+            foreach (var url in new[] { stream(closed), stream("my"), "/streams/myfollowers", "/streams/myfollowing" })
+                Assert.Contains("window.open('/Login', '_top')", get(site.Client, url));
             Assert.EndsWith("/Login", location(site.Client, "/streams/" + closed + "/chromelessactivities?mode=embed"));
+            Assert.EndsWith("/Login", location(site.Client, "/streams/my/chromelessactivities?mode=embed&view=personal"));
         }
 
         [Fact]

@@ -417,6 +417,10 @@ namespace Pulse.Web.UI.Controllers
         public ActionResult MyFollowers()
         {
             //Secured by ReadGuard
+            if (PulseContext.Current.SecurityContext.IsAnonymous)
+            {
+                throw new HttpException(403, "Forbidden");
+            }
             return View("MyFollowers");
         }
 
@@ -491,6 +495,10 @@ namespace Pulse.Web.UI.Controllers
         public ActionResult MyFollowing()
         {
             //Secured by ReadGuard
+            if (PulseContext.Current.SecurityContext.IsAnonymous)
+            {
+                throw new HttpException(403, "Forbidden");
+            }
             return View("MyFollowing");
         }
 
