@@ -87,11 +87,12 @@ namespace Pulse.Tests
         [Fact]
         public void OpenIdSignsInTheLinkedAccountThatTheProviderVouchesFor()
         {
-            link(site.CreateUser("oli", "secret1"), OpenIdId, "http://op.test/oli");
+            var oli = site.CreateUser("oli", "secret1");
+            link(oli, OpenIdId, "http://op.test/oli");
             var client = site.NewClient();
             var request = HttpUtility.ParseQueryString(client.PostAsync("/common/OpenIdLoginPost", null).Result.Headers.Location.Query);
             Assert.Equal("checkid_setup", request["openid.mode"]);
-            Func<string, string, string> assertion = (claimedId, signature) =>
+            Func<string, string, string, string> assertion = (claimedId, signature, returnTo) =>
             {
                 Task.Run(() =>
                 {
@@ -100,13 +101,19 @@ namespace Pulse.Tests
                     using (var answer = new StreamWriter(check.Response.OutputStream))
                         answer.Write("is_valid:" + (form.Contains("check_authentication") && !form.Contains("forged") ? "true" : "false") + "\n");
                 });
-                var response = client.GetAsync(request["openid.return_to"] + "?openid.mode=id_res&openid.claimed_id=" + HttpUtility.UrlEncode(claimedId) + "&openid.sig=" + signature).Result;
+                var response = client.GetAsync(request["openid.return_to"] + "?openid.mode=id_res&openid.claimed_id=" + HttpUtility.UrlEncode(claimedId) + "&openid.sig=" + signature
+                    + "&openid.return_to=" + HttpUtility.UrlEncode(returnTo) + "&openid.response_nonce=" + DateTime.UtcNow.ToString("yyyy-MM-dd") + "T00:00:00Z" + signature).Result;
                 IEnumerable<string> cookies;
                 return response.Headers.Location.OriginalString + (response.Headers.TryGetValues("Set-Cookie", out cookies) && cookies.Any(c => c.Contains("AUTH=")) ? " signed in" : "");
             };
-            Assert.Equal("/E/NoAccount", assertion("http://op.test/max", "s1"));
-            Assert.Equal("/", assertion("http://op.test/oli", "forged"));
-            Assert.Equal("/ signed in", assertion("http://op.test/oli", "s2"));
+            Assert.Equal("/E/NoAccount", assertion("http://op.test/max", "s1", request["openid.return_to"]));
+            Assert.Equal("/", assertion("http://op.test/oli", "forged", request["openid.return_to"]));
+            Assert.Equal("/ signed in", assertion("http://op.test/oli", "s2", request["openid.return_to"]));
+            Assert.Equal("/", assertion("http://op.test/oli", "s2", request["openid.return_to"]));
+            site.Database.Execute("UPDATE Account SET Disabled = 1 WHERE AccountId = @p0", oli);
+            Assert.Equal("/E/NoAccount", assertion("http://op.test/oli", "s3", request["openid.return_to"]));
+            site.Database.Execute("UPDATE Account SET Disabled = 0 WHERE AccountId = @p0", oli);
+            Assert.Equal("/", assertion("http://op.test/oli", "s4", "http://other.test/OpenIdLoginReturn"));
         }
 
         [Fact]
@@ -122,6 +129,11 @@ namespace Pulse.Tests
             var response = client.SendAsync(request).Result;
             Assert.Equal("/", response.Headers.Location.OriginalString);
             Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.Contains("AUTH="));
+            Assert.Equal("/Login", client.GetAsync("/common/LoginLiveId").Result.Headers.Location.OriginalString);
+            // A token whose profile can't be read stores no wl_id
+            IEnumerable<string> cookies;
+            client.GetAsync("/LiveAuthCallback.axd?wrap_access_token=t1").Result.Headers.TryGetValues("Set-Cookie", out cookies);
+            Assert.DoesNotContain(cookies ?? new string[0], c => c.StartsWith("wl_id="));
         }
 
         [Fact]

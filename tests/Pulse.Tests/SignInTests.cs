@@ -152,6 +152,7 @@ namespace Pulse.Tests
             var token = Regex.Match(granted, "access_token=([^&]*)&state=s1$").Groups[1].Value;
             var other = site.NewClient();
             Assert.Equal("/", location(get(other, "/Login?AccessToken=" + token)));
+            Assert.Equal("/", location(get(site.NewClient(), "/Login?AccessToken=" + token + "&ReturnUrl=http%3A%2F%2Fevil.example%2F")));
             Assert.Contains(site.FeedOf(ivy).ToString(), start(other));
 
             Assert.Equal(HttpStatusCode.BadRequest, site.Get("/common/oauthlogin?client_id=" + Guid.NewGuid() + "&redirect_uri=http%3A%2F%2Fapp.example%2Fcb").StatusCode);

@@ -16,7 +16,7 @@ namespace Pulse.Web.UI {
 		#region Private Methods
 		private string GetWindowsLiveID( string oAuthToken ) {
 			try {
-				var endPoint = FindProfilesCollectionEndPoint( "http://apis.live.net/V4.1/", oAuthToken );
+				var endPoint = FindProfilesCollectionEndPoint( "https://apis.live.net/V4.1/", oAuthToken );
 
 				//Get profiles document from discovered endpoint.
 				var profilesDoc = GetAllProfiles( endPoint, oAuthToken );
@@ -73,6 +73,7 @@ namespace Pulse.Web.UI {
 						throw new Exception( string.Format( "Unexpected status code returned: {0} ", response.StatusCode ) );
 					}
 				} //No Response
+				throw;
 			} //Catch
 
 			return null;
@@ -104,6 +105,7 @@ namespace Pulse.Web.UI {
 						throw new Exception( string.Format( "Unexpected status code returned: {0}", response.StatusCode ) );
 					} //No Response
 				} //Using Response
+				throw;
 			} //Catch
 
 			return profilesDoc;
@@ -178,6 +180,7 @@ namespace Pulse.Web.UI {
 						throw new Exception( string.Format( "Unexpected status code returned: {0} ", response.StatusCode ) );
 					} //No Response
 				} //Using HttpWebResponse
+				throw;
 			} //Catch
 			return resultDoc;
 		}
@@ -275,6 +278,8 @@ namespace Pulse.Web.UI {
 
 		public void StoreToken( System.Web.HttpContext context, string userId, IDictionary<string, string> authInfo ) {
 			var windowsLiveID = this.GetWindowsLiveID( authInfo["AccessToken"] );
+			if( string.IsNullOrEmpty( windowsLiveID ) )
+				throw new Exception( "The profile has no Windows Live ID" );
 			context.Response.Cookies.Add( new HttpCookie( "wl_id", FormsAuthentication.GetAuthCookie( windowsLiveID, false ).Value ) );
 		}
 	}

@@ -181,11 +181,11 @@ namespace Pulse.Web.UI.Controllers {
 			if (Request["AccessToken"] != null) {
 				var ticket = FormsAuthentication.Decrypt(Request["AccessToken"]);
 
-				var account = Backend.Current.Accounts.GetAccount(Guid.Parse(ticket.Name), null);
+				var account = ticket.Expired ? null : Backend.Current.Accounts.GetAccount(Guid.Parse(ticket.Name), null);
 
 				if (account != null) {
 					FormsAuthentication.SetAuthCookie(account.Id.ToString(), false);
-					return Redirect(Request["ReturnUrl"] ?? "~/");
+					return Redirect(Url.IsLocalUrl(Request["ReturnUrl"]) ? Request["ReturnUrl"] : "~/");
 				}
 
 				return Redirect("~/E/E500");
@@ -303,10 +303,10 @@ namespace Pulse.Web.UI.Controllers {
 					}
 					FormsAuthentication.SetAuthCookie(account.Id.ToString(), false);
 
-					if (Request["returnUrl"] != null) {
+					if (Url.IsLocalUrl(Request["returnUrl"])) {
 						return Redirect(Request["returnUrl"]);
 					}
-					
+					return Redirect("~/");
 				}
 				else
 					return Redirect("~/E/E401");
@@ -477,6 +477,8 @@ namespace Pulse.Web.UI.Controllers {
 		[AcceptVerbs("GET")]
 		public ActionResult LoginLiveId() {
 
+			if (Request.Cookies["wl_id"] == null)
+				return Redirect("~/Login");
 			var account = Backend.Current.Accounts.GetLinkedAccount("AccountProvider/Id", 
 				FormsAuthentication.Decrypt(Request.Cookies["wl_id"].Value).Name, DatabaseConstants.AuthenticationProviders.Any);
 
@@ -511,6 +513,9 @@ namespace Pulse.Web.UI.Controllers {
 				var account = Backend.Current.Accounts.GetLinkedAccount("AccountProvider/Id", info.Id,
 					DatabaseConstants.AuthenticationProviders.Any);
 				if (account == null) {
+					return Redirect("~/E/NoAccount");
+				}
+				if (account.Disabled) {
 					return Redirect("~/E/NoAccount");
 				}
 

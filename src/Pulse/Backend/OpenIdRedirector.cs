@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
@@ -16,6 +17,7 @@ namespace Pulse.Backend
         private const string OpenIdNamespace = "http://specs.openid.net/auth/2.0";
         private const string IdentifierSelect = "http://specs.openid.net/auth/2.0/identifier_select";
 
+        private static readonly ConcurrentDictionary<string, bool> usedNonces = new ConcurrentDictionary<string, bool>();
         private readonly string providerEndpoint;
 
         public OpenIdRedirector(string providerEndpoint)
@@ -42,14 +44,16 @@ namespace Pulse.Backend
         }
 
         /// <summary>
-        /// Asks the provider (check_authentication) whether it made the positive assertion of this request;
-        /// if so, info.Id is the claimed identifier.
+        /// Asks the provider (check_authentication) whether it made the positive assertion of this request, which must
+        /// return to this address and carry a nonce not seen before; if so, info.Id is the claimed identifier.
         /// </summary>
         public bool ProcessAuthenticationResponse(HttpContext context, out UserInfo info)
         {
             info = null;
             var response = context.Request.QueryString;
-            if (response["openid.mode"] != "id_res")
+            Uri returnTo;
+            if (response["openid.mode"] != "id_res" || !Uri.TryCreate(response["openid.return_to"], UriKind.Absolute, out returnTo)
+                || returnTo.GetLeftPart(UriPartial.Path) != context.Request.Url.GetLeftPart(UriPartial.Path))
                 return false;
 
             var verification = new NameValueCollection();
@@ -61,7 +65,8 @@ namespace Pulse.Backend
             {
                 answer = Encoding.UTF8.GetString(client.UploadValues(providerEndpoint, verification));
             }
-            if (!answer.Split('\n').Any(line => line.Trim() == "is_valid:true"))
+            if (!answer.Split('\n').Any(line => line.Trim() == "is_valid:true")
+                || response["openid.response_nonce"] == null || !usedNonces.TryAdd(response["openid.response_nonce"], true))
                 return false;
 
             info = new UserInfo { Id = response["openid.claimed_id"] };

@@ -41,7 +41,7 @@ namespace Pulse.Web.UI
         {
             var nvc = HttpUtility.ParseQueryString(message.Context);
 
-            var m = r.Match(nvc["id"]);
+            var m = r.Match(nvc["id"] ?? "");
             if (m.Success)
             {
                 if (string.Compare(m.Groups["operation"].Value, "login", StringComparison.InvariantCultureIgnoreCase) == 0)

@@ -31,7 +31,7 @@
                 var xhr = new XMLHttpRequest();
                 xhr.open('POST', this.action);
                 xhr.onload = function () {
-                    if (xhr.responseText.trim() === '') window.location = <%= HttpUtility.JavaScriptStringEncode(Request["ReturnUrl"] ?? Url.Content("~/"), true) %>;
+                    if (xhr.responseText.trim() === '') window.location = <%= HttpUtility.JavaScriptStringEncode(Url.IsLocalUrl(Request["ReturnUrl"]) ? Request["ReturnUrl"] : Url.Content("~/"), true) %>;
                     else document.getElementById('login-result').innerHTML = xhr.responseText;
                 };
                 xhr.send(new FormData(this));

@@ -7,6 +7,7 @@ using Microsoft.IdentityModel.Claims;
 using Microsoft.IdentityModel.Tokens.SAML11;
 using Microsoft.IdentityModel.Protocols.WSTrust;
 using System.ServiceModel.Security.Tokens;
+using Pulse.Services.OAuth;
 
 namespace Pulse.Web.UI.Controllers
 {
@@ -36,8 +37,11 @@ namespace Pulse.Web.UI.Controllers
 				string AccessToken = "";
 
 				var state = Request["state"];
+				Guid clientId;
+				Guid.TryParse(Request["client_id"], out clientId);
+				new OAuthHandler().ValidateAuthorization(new AuthorizationRequest { client_id = clientId, redirect_uri = Request["redirect_uri"] });
 				
-				return Redirect(Request["redirect_uri"] + "#access_token=" + HttpUtility.UrlEncode(AccessToken) + "&state=" + state);
+				return Redirect(Request["redirect_uri"] + "#access_token=" + HttpUtility.UrlEncode(AccessToken) + "&state=" + HttpUtility.UrlEncode(state));
 			}
 		}
 	}
