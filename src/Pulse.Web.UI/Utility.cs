@@ -28,7 +28,7 @@ namespace Pulse.Web.UI {
 			foreach( var item in Backend.Current.Feeds.ListFeedViews() ) {
 				if( item.Type == FeedViewType.Personal ) {
 					string url = VirtualPathUtility.ToAbsolute( "~/streams/my/activities?view=personal&viewid=" )
-						+ item.Id + "&viewname=" + ( item.Type.Equals( FeedViewType.Personal ) ? item.Name : "view" );
+						+ item.Id + "&viewname=" + HttpUtility.UrlEncode( item.Type.Equals( FeedViewType.Personal ) ? item.Name : "view" );
 					string streamId = item.Id.ToString();
 
 					MenuItem parent = new MenuItem( item.Name, url, streamId );

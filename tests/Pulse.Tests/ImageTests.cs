@@ -113,6 +113,7 @@ namespace Pulse.Tests
             Assert.Contains("Video must be of type mp4.", upload(client, "uploadvideo", "a.avi", "video/avi", new byte[1]).Content.ReadAsStringAsync().Result);
             var videoId = new Guid(id(client, "uploadvideo", "videoId", "a.MP4", new byte[1]));
             Assert.Equal(FileProcessingStatus.Completed, new FeedService(site.Database).ListFileVersionsByfileId(videoId).Single().FileProcesingStatus);
+            Assert.Contains("\"fileName\": \"Tom &amp; Jerry.mp4\"", upload(client, "uploadvideo", "Tom & Jerry.mp4", "video/mp4", new byte[1]).Content.ReadAsStringAsync().Result);
             site.ConfigureWith("\"EnableVideoEncoding\":true");
             try
             {

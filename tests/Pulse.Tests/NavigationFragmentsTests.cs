@@ -137,6 +137,11 @@ namespace Pulse.Tests
             contains(get(fan.Client, stats + topic), "0 updates", "0 followers", "1 following");
             follow(fan.Id, team);
             Assert.Contains("1 followers", get(fan.Client, stats + team));
+            var hidden = stream("n10statshidden", groupType, out _);
+            site.Database.Execute("UPDATE Page SET IsBrowsable = 0 WHERE FeedId = @p0", hidden);
+            follow(fan.Id, hidden);
+            Assert.Contains("3 following", get(fan.Client, stats + fan.FeedId));
+            Assert.Contains("2 following", get(me.Client, stats + fan.FeedId));
         }
 
         [Fact]

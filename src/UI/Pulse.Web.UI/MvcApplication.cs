@@ -36,6 +36,7 @@ namespace Pulse.Web.UI
 
         public override void Dispose()
         {
+            base.Dispose();
         }
 
         void MvcApplication_EndRequest(object sender, EventArgs e)

@@ -2,6 +2,6 @@
 <div data-tagbox="<%: ViewData["tagBox"] %>">
 <% foreach (var part in new[] { "Users", "Pages", "Files" }) { %>
     <h3><%: part %></h3>
-    <% Html.RenderPartial("Matches", ViewData[part]); %>
+    <% Html.RenderPartial("Matches", ViewData[part] ?? new object[0]); %>
 <% } %>
 </div>

@@ -210,7 +210,7 @@ namespace Pulse.Web.UI.Controllers
             IFeed activityStream;
             AccessLevel activityStreamAccess;
             
-            Utility.ResolveActivity(activityId.Value, out activity, out activityStream, out activityStreamAccess);
+            Utility.ResolveActivity(activityId ?? Guid.Empty, out activity, out activityStream, out activityStreamAccess);
             ViewData["CanComment"] = activityStreamAccess <= AccessLevel.Publish;
             ViewData["IsNavigating"] = isNavigating;
             
@@ -545,7 +545,11 @@ namespace Pulse.Web.UI.Controllers
                 var feedFilter = Backend.Current.Feeds.GetPrimaryFeedFilter(feed);
                 count = Backend.Current.Activities.CountNewActivitiesForFeedFilter(feedFilter, sinceKey, filter);
             }
-            else if (view == ActivityView.Mentions || view == ActivityView.ReadLater)
+            else if (view == ActivityView.ReadLater)
+            {
+                count = Backend.Current.Activities.CountNewActivitiesForFeedFilter(Backend.Current.Feeds.GetFeedFilter(feed, FeedType.ReadLater), sinceKey, filter);
+            }
+            else if (view == ActivityView.Mentions)
             {
                 var account = (Account)Backend.Current.Feeds.GetStreamByFeed(feed);
                 count = Backend.Current.Activities.CountNewAccountActivitiesFromMentions(streamId.Value, sinceKey, filter);
@@ -628,7 +632,7 @@ namespace Pulse.Web.UI.Controllers
             }
 
             var totalRows = 0;
-            if (searchText.Trim() != "@" || searchText.Trim() != "")
+            if (searchText.Trim() != "@" && searchText.Trim() != "")
             {
                 ViewData["Users"] = Backend.Current.Accounts.FindUsers(searchText, out totalRows, false, null, false, 4, 0);
                 ViewData["Pages"] = Backend.Current.Feeds.FindPages(searchText, PulseContext.Current.SecurityContext.Account, out totalRows, 4, 0);
@@ -833,7 +837,7 @@ namespace Pulse.Web.UI.Controllers
 
            //searchText return no results won't came into proc, so it is of safe to always look in dataSource here
             if (searchText.Trim() != "")
-                dataSource = Backend.Current.Feeds.FindLists(searchText, out rowsTotal, take: 10, skip: currentPage);
+                dataSource = Backend.Current.Feeds.FindLists(searchText, out rowsTotal, take: pagingSize, skip: currentPage);
             else
                 dataSource = Backend.Current.Feeds.ListLists(out rowsTotal,viewType,pagingSize, currentPage);
 
@@ -849,6 +853,7 @@ namespace Pulse.Web.UI.Controllers
             if (viewType.Equals(EntityListViewType.New))
                 customDetail = "CreatedUtc";
 
+            ViewData["CustomDetail"] = customDetail;
             ViewData["FollowerStats"] = followStats;
             ViewData["RowsTotal"] = rowsTotal;
             ViewData["CurrentPage"] = currentPage;
@@ -933,7 +938,7 @@ namespace Pulse.Web.UI.Controllers
 
             //searchText return no results won't came into proc, so it is of safe to always look in dataSource here
             if (searchText.Trim() != "")
-                dataSource = Backend.Current.Accounts.FindSystems(searchText, out rowsTotal, take: 10, skip: currentPage);
+                dataSource = Backend.Current.Accounts.FindSystems(searchText, out rowsTotal, take: pagingSize, skip: currentPage);
             else
                 dataSource = Backend.Current.Accounts.ListSystems(out rowsTotal, viewType, pagingSize, currentPage);
 
@@ -1132,6 +1137,7 @@ namespace Pulse.Web.UI.Controllers
         }
         
        static Cache<Guid, FollowerStats> _statsCache = new Cache<Guid, FollowerStats>(CacheMode.Absolute);
+       static Cache<Guid, FollowerStats> _ownStatsCache = new Cache<Guid, FollowerStats>(CacheMode.Absolute);
 
         public ActionResult FollowerStats(Guid feedId)
         {
@@ -1143,13 +1149,18 @@ namespace Pulse.Web.UI.Controllers
             var stream = Backend.Current.Feeds.GetStreamByFeed(feed);
 
             FollowerStats followerStats = null;
+            var statsCache = PulseContext.Current.SecurityContext.Is(feed) ? _ownStatsCache : _statsCache;
             try
             {
-                followerStats = _statsCache[feedId];
+                followerStats = statsCache[feedId];
                 if (stream is Account)
                 {
                     ViewData["Account"] = stream;
                 }
+                else if (stream is PageSummary)
+                    ViewData["Page"] = stream;
+                else if (stream is ListSummary)
+                    ViewData["List"] = stream;
             }
             catch (KeyNotFoundException)
             {
@@ -1157,7 +1168,7 @@ namespace Pulse.Web.UI.Controllers
                 {
                     ViewData["Account"] = stream;
                     followerStats = Backend.Current.Accounts.GetAccountFollowerStats(((Account)stream).Id, PulseContext.Current.SecurityContext.Is(feed));
-                    _statsCache.Set(feedId, followerStats, TimeSpan.FromMinutes(5));
+                    statsCache.Set(feedId, followerStats, TimeSpan.FromMinutes(5));
                 }
                 else if (stream is PageSummary)
                 {

@@ -8,7 +8,7 @@ namespace Pulse.Web.UI.Controllers
     {
         public ActionResult Index(string id)
         {
-            return View("E" + id.ToString());
+            return View("E" + (id ?? "500"));
         }
 
         public ActionResult NoAccount()

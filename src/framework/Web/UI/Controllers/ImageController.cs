@@ -94,7 +94,7 @@ namespace Pulse.Web.UI.Controllers
             {
                 id = new Guid((string)Request["videoId"]);
             }
-            return Content("{ \"videoId\": \"" + id + "\", \"fileType\": \"" + getFileType(Request.Files[0].ContentType) + "\", \"fileName\": \"" + Path.GetFileName(Request.Files[0].FileName) + "\" }");
+            return Content("{ \"videoId\": \"" + id + "\", \"fileType\": \"" + getFileType(Request.Files[0].ContentType) + "\", \"fileName\": \"" + HttpUtility.HtmlEncode(Path.GetFileName(Request.Files[0].FileName)) + "\" }");
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace Pulse.Web.UI.Controllers
                     context.HttpContext.Response.StatusCode = 206;
                     context.HttpContext.Response.StatusDescription = "Partial Content";
                     
-                    context.HttpContext.Response.Headers.Add("Content-Range", string.Format("bytes {0}-{1}/{2}", RangeStart, RangeStart + Data.LongLength - 1, ContentLength));
+                    context.HttpContext.Response.Headers.Add("Content-Range", string.Format("bytes {0}-{1}/{2}", RangeStart ?? 0, (RangeStart ?? 0) + Data.LongLength - 1, ContentLength));
                 }
 
                 context.HttpContext.Response.BinaryWrite(Data);
