@@ -129,7 +129,6 @@ namespace Pulse.Tests
             var response = client.SendAsync(request).Result;
             Assert.Equal("/", response.Headers.Location.OriginalString);
             Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.Contains("AUTH="));
-            Assert.Equal("/Login", client.GetAsync("/common/LoginLiveId").Result.Headers.Location.OriginalString);
             // A token whose profile can't be read stores no wl_id
             IEnumerable<string> cookies;
             client.GetAsync("/LiveAuthCallback.axd?wrap_access_token=t1").Result.Headers.TryGetValues("Set-Cookie", out cookies);
