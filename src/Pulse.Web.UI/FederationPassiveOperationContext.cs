@@ -9,7 +9,7 @@ namespace Pulse.Web.UI
     {
         private static FederationPassiveOperationContext _login;
 
-        static Regex r = new Regex(@"^(?<operation>login|register-)(?<registrationCode>.*)$");
+        static Regex contextPattern = new Regex(@"^(?<operation>login|register-)(?<registrationCode>.*)$");
 
         public FederationPassiveOperation Operation { get; private set; }
         public string RegistrationCode { get; private set; }
@@ -32,16 +32,16 @@ namespace Pulse.Web.UI
             }
         }
 
-        public static FederationPassiveOperationContext GetRegisterOperationContext(string referenceCode)
+        public static FederationPassiveOperationContext GetRegisterOperationContext(string registrationCode)
         {
-            return new FederationPassiveOperationContext(FederationPassiveOperation.Register, referenceCode);
+            return new FederationPassiveOperationContext(FederationPassiveOperation.Register, registrationCode);
         }
 
         public static FederationPassiveOperationContext GetFromMessageContext(SignInResponseMessage message)
         {
             var nvc = HttpUtility.ParseQueryString(message.Context);
 
-            var m = r.Match(nvc["id"] ?? "");
+            var m = contextPattern.Match(nvc["id"] ?? "");
             if (m.Success)
             {
                 if (string.Compare(m.Groups["operation"].Value, "login", StringComparison.InvariantCultureIgnoreCase) == 0)

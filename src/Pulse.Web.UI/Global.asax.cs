@@ -7,7 +7,7 @@ namespace Pulse.Web.UI
     {
         public static void RegisterRoutes(RouteCollection routes)
         {
-            var guid = @"[0-9a-fA-F]{8}-([0-9a-fA-F]{4}-){3}[0-9a-fA-F]{12}";
+            var guidPattern = @"[0-9a-fA-F]{8}-([0-9a-fA-F]{4}-){3}[0-9a-fA-F]{12}";
 
             routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
 
@@ -23,8 +23,8 @@ namespace Pulse.Web.UI
             routes.MapRoute("ErrorAction", "E/{action}", new { controller = "Error" });
             routes.MapRoute("Developers", "developers/{action}", new { controller = "Help", action = "Index" });
             routes.MapRoute("MyRss", "streams/my/rss", new { controller = "Streams", action = "MyRss" });
-            routes.MapRoute("StreamActivity", "streams/{id}/activities/{activityId}", new { controller = "Streams", action = "Activity" }, new { id = guid, activityId = guid });
-            routes.MapRoute("Stream", "streams/{id}/{action}", new { controller = "Streams" }, new { id = "my|" + guid });
+            routes.MapRoute("StreamActivity", "streams/{id}/activities/{activityId}", new { controller = "Streams", action = "Activity" }, new { id = guidPattern, activityId = guidPattern });
+            routes.MapRoute("Stream", "streams/{id}/{action}", new { controller = "Streams" }, new { id = "my|" + guidPattern });
             routes.MapRoute("Streams", "streams/{action}", new { controller = "Streams", action = "Index" });
             routes.MapRoute("Videos", "services/public/streams/{streamId}/videos/{id}", new { controller = "Image", action = "DownloadVideo" });
             routes.MapRoute("Default", "{controller}/{action}/{id}", new { action = "Index", id = UrlParameter.Optional },

@@ -47,10 +47,10 @@ namespace Pulse.Web.UI
             // Instead create a special response code that will be caught by the client javascript
             // and the page navigated to the login page.
             var ctx = new HttpContextWrapper(Context);
-            if (ctx.Response.StatusCode == 302 && ctx.Request.IsAjaxRequest())
+            if (ctx.Response.StatusCode == (int)HttpStatusCode.Found && ctx.Request.IsAjaxRequest())
             {
                 ctx.Response.Clear();
-                Context.Response.StatusCode = 401;
+                Context.Response.StatusCode = (int)HttpStatusCode.Unauthorized;
             }
         }
 
@@ -143,8 +143,8 @@ namespace Pulse.Web.UI
             if (PulseConfiguration.Current.ConnectionString != null)
             {
                 //When a host site url is set, do not redirect to "#!" path
-                string pulseUrl = Backend.Current.Accounts.GetHostSiteUrl();
-                if (!string.IsNullOrWhiteSpace(pulseUrl)) { return false; }
+                string hostSiteUrl = Backend.Current.Accounts.GetHostSiteUrl();
+                if (!string.IsNullOrWhiteSpace(hostSiteUrl)) { return false; }
 
                 //Do not redirect to "#!" path (interrupt) for below scenarios:
                 var routeData = RouteTable.Routes.GetRouteData(new HttpContextWrapper(HttpContext.Current));

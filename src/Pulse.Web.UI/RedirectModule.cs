@@ -42,12 +42,12 @@ namespace Pulse.Web.UI
                     string url = Backend.Current.Accounts.GetHostSiteUrl();
                     if (!string.IsNullOrWhiteSpace(url))
                     {
-                        UriBuilder msUri = new UriBuilder(url);
-                        System.Collections.Specialized.NameValueCollection qs = HttpUtility.ParseQueryString(msUri.Query);
+                        UriBuilder hostSiteUri = new UriBuilder(url);
+                        System.Collections.Specialized.NameValueCollection qs = HttpUtility.ParseQueryString(hostSiteUri.Query);
                         qs.Remove("pulseUrl");
                         qs.Add("pulseUrl", HttpContext.Current.Request.Url.ToString());
-                        msUri.Query = qs.ToString();
-                        HttpContext.Current.Response.Redirect(msUri.ToString());
+                        hostSiteUri.Query = qs.ToString();
+                        HttpContext.Current.Response.Redirect(hostSiteUri.ToString());
                     }
                 }
             }

@@ -242,12 +242,12 @@ namespace Pulse.Web.UI {
 			var settingsMap = WebConfigurationManager.AppSettings;
 
 			//Access token endpoint.
-			var callbackUri = "https://consent.live.com/AccessToken.aspx";
+			var accessTokenUri = "https://consent.live.com/AccessToken.aspx";
 
 
 			string msg =
 				String.Format( "{0}?wrap_client_id={1}&wrap_client_secret={2}&wrap_callback={3}&wrap_verification_code={4}&idtype={5}",
-					callbackUri,
+					accessTokenUri,
 					//Modify appSettings to add your App ID and Secret under the appSettings element in web.config file. 
 					settingsMap["wll_appid"], settingsMap["wll_secret"],
 					//This sample stores Windows Live ID (publicly visible on Windows Live Contacts), 
@@ -258,7 +258,7 @@ namespace Pulse.Web.UI {
 			byte[] postBytes = Encoding.UTF8.GetBytes( msg );
 
 			//Make a POST request to the access token Uri with the given fields.
-			WebRequest tokenRequest = WebRequest.Create( callbackUri );
+			WebRequest tokenRequest = WebRequest.Create( accessTokenUri );
 			tokenRequest.Method = "POST";
 			tokenRequest.ContentType = "application/x-www-form-urlencoded";
 			tokenRequest.ContentLength = postBytes.Length;

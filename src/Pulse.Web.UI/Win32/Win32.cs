@@ -14,7 +14,7 @@ namespace Pulse.Web.UI {
 				domain = Marshal.PtrToStringAuto( pDomain );
 				Win32.Internal.NetApiBufferFree( pDomain );
 			}
-			if( result == (int)Win32.Internal.ErrorSuccess ) {
+			if( result == Win32.Internal.ErrorSuccess ) {
 				if( status == Win32.Internal.NetJoinStatus.NetSetupDomainName ) {
 					return true;
 				}
@@ -29,7 +29,7 @@ namespace Pulse.Web.UI {
 			string domainController = string.Empty;
 			try {
 				int nStatus = Win32.Internal.NetGetDCName( null, null, out dcName );
-				if( nStatus == (int)Win32.Internal.ErrorSuccess ) {
+				if( nStatus == Win32.Internal.ErrorSuccess ) {
 					domainController = Marshal.PtrToStringAuto( dcName );
 				}
 			} finally {

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Pulse.Activity>" %>
-<% var id = new { activityId = Model.Id }; %>
+<% var routeValues = new { activityId = Model.Id }; %>
 <div class="activity">
     <b><%: Model.PostedBy.DisplayName %></b> <a href="<%= Url.Content("~/streams/" + Model.To.FeedId + "/activities/" + Model.Id) %>"><%: Model.Text ?? Model.GetType().Name %></a>
     <% Html.RenderAction("RelativeTime", "Fragments", new { timeUtc = Model.PostedUtc }); %>
@@ -8,12 +8,12 @@
     <% if (Model is ShareImageActivity) { %> <a href="<%= Url.Content("~/Fragments/imagedisplay?activityId=" + Model.Id) %>"><img src="<%= Url.Content("~/services/public/streams/" + Model.To.FeedId + "/images/" + ((ShareImageActivity)Model).ImageId + "?size=200") %>" alt="" /></a><% } %>
     <% if (Model is TaskActivity) { %> <a href="<%= Url.Content("~/Fragments/edit/" + Model.To.FeedId + "?activityId=" + Model.Id) %>">Edit</a><% } %>
     <% if (Model is TopLevelActivity) {
-        Html.RenderAction("LikeLink", "Fragments", id);
-        if (true.Equals(ViewData["CanComment"])) Html.RenderAction("CommentLink", "Fragments", id); %>
+        Html.RenderAction("LikeLink", "Fragments", routeValues);
+        if (true.Equals(ViewData["CanComment"])) Html.RenderAction("CommentLink", "Fragments", routeValues); %>
         <a href="<%= Url.Content("~/Fragments/shareactivity?activityId=" + Model.Id) %>">Share</a>
         <% if (true.Equals(ViewData["CanTag"])) { %> <a href="<%= Url.Content("~/Fragments/activitylistmembership?activityId=" + Model.Id) %>">Tags</a><% }
-        Html.RenderAction("LikesSummary", "Fragments", id);
-        Html.RenderAction("SharesSummary", "Fragments", id);
-        Html.RenderAction("Comments", "Fragments", id);
+        Html.RenderAction("LikesSummary", "Fragments", routeValues);
+        Html.RenderAction("SharesSummary", "Fragments", routeValues);
+        Html.RenderAction("Comments", "Fragments", routeValues);
     } %>
 </div>
