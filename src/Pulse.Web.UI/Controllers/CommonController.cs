@@ -351,22 +351,22 @@ namespace Pulse.Web.UI.Controllers {
 				var loginCookie = new HttpCookie("loginType",authProvider.Id.ToString());
 				loginCookie.Expires = System.DateTime.MaxValue;
 								
-				var sam = PulseFederation.SignIn(settings, authProvider, Request);
-				if (sam != null) {
+				var signInResult = PulseFederation.SignIn(settings, authProvider, Request);
+				if (signInResult != null) {
 
-					if (sam.Principal.Identities.Count > 0) {
+					if (signInResult.Principal.Identities.Count > 0) {
 
-						var claimIdentity = sam.Principal.Identities[0];
+						var claimIdentity = signInResult.Principal.Identities[0];
 						if (claimIdentity != null) {
-							var nameIdClaim = (claimIdentity.Claims.FirstOrDefault(x => string.Compare(x.ClaimType, authProvider.PulseAuthenticationClaim, StringComparison.InvariantCultureIgnoreCase) == 0));
+							var nameIdClaim = claimIdentity.Claims.FirstOrDefault(x => string.Compare(x.ClaimType, authProvider.PulseAuthenticationClaim, StringComparison.InvariantCultureIgnoreCase) == 0);
                        
 							if (nameIdClaim != null) {
 								// If the context operation is not login, we need to redirect them to somewhere pretty
-								if (sam.Context.Operation == FederationPassiveOperation.Register) {
+								if (signInResult.Context.Operation == FederationPassiveOperation.Register) {
 									ViewData["fromFederatedLoginReturn"] = true;
 									ViewData["authenticationToken"] = FormsAuthentication.Encrypt(new FormsAuthenticationTicket(nameIdClaim.Value, false, 0));
 									ViewData["federatedAuthProviderId"] = authProvider.Id;
-									return RegisterWithCode(sam.Context.RegistrationCode);
+									return RegisterWithCode(signInResult.Context.RegistrationCode);
 								}
 							
 								// Log them into our platform.
@@ -423,9 +423,9 @@ namespace Pulse.Web.UI.Controllers {
 			foreach (Pulse.AuthenticationProviderDescription authProvider in PulseConfiguration.Current.GetSettings().AuthenticationProviders) {
 				if (authProvider.Id == authenticationProviderId || authenticationProviderId == DatabaseConstants.AuthenticationProviders.Any) {
 					if (authProvider is DirectAuthenticationProviderDescription) {
-						var authValidatorProvider = ((DirectAuthenticationProviderDescription)authProvider).CreateValidator(Backend.Current.Database) as IUserNamePasswordValidator;
+						var validator = ((DirectAuthenticationProviderDescription)authProvider).CreateValidator(Backend.Current.Database) as IUserNamePasswordValidator;
 						string claim;
-						if (authValidatorProvider.IsValid(userName, password, out claim)) {
+						if (validator.IsValid(userName, password, out claim)) {
 							var account = Backend.Current.Accounts.GetLinkedAccount("AccountProvider/Id", claim, authenticationProviderId);
 							if (account == null || account.Disabled) {
 								// Not linked

@@ -842,10 +842,10 @@ namespace Pulse.Web.UI.Controllers
             else if (stream is Account)
             {
                 //Secured by ReadGuard(on frontend)
-                IFeedFilter filter2 = Backend.Current.Feeds.GetPrimaryAccountFeedFilter((Account)stream);
+                IFeedFilter primaryFilter = Backend.Current.Feeds.GetPrimaryAccountFeedFilter((Account)stream);
                 foreach (var item in views)
                 {
-                    viewMembership[item] = Backend.Current.Feeds.FeedViewHasFeed(item, filter2);
+                    viewMembership[item] = Backend.Current.Feeds.FeedViewHasFeed(item, primaryFilter);
                 }
                 ViewData["ViewMembership"] = viewMembership;
 
@@ -885,12 +885,12 @@ namespace Pulse.Web.UI.Controllers
                     }
 
                     //view might be a FeedView
-                    var view2 = ActivityView.Personal;
+                    var activityView = ActivityView.Personal;
                     if (Request["view"] != null)
                     {
-                        Enum.TryParse<ActivityView>(Request["view"], true, out view2);
+                        Enum.TryParse<ActivityView>(Request["view"], true, out activityView);
                     }
-                    ViewData["View"] = view2;
+                    ViewData["View"] = activityView;
 
                     if (stream is UserAccount)
                     {
@@ -898,11 +898,11 @@ namespace Pulse.Web.UI.Controllers
                     }
                     else
                     {
-                        var children = Backend.Current.Feeds.CountStreamChildren((IHasFeed)stream);
+                        var children = Backend.Current.Feeds.CountStreamChildren(stream);
                         ViewData["Children"] = children;
                         foreach (var child in children.Keys)
                         {
-                            ViewData["Children_" + child.Id] = Backend.Current.Feeds.ListTopChildren((IHasFeed)stream, child, 3);
+                            ViewData["Children_" + child.Id] = Backend.Current.Feeds.ListTopChildren(stream, child, 3);
                         }
 
                         return View("System");
@@ -941,8 +941,8 @@ namespace Pulse.Web.UI.Controllers
                 }
                 ViewData["ViewMembership"] = viewMembership;
 
-                IFeedFilter filter2 = Backend.Current.Feeds.GetFeedFilterByStream(page, AccessLevel.Read);
-                IFeed parentFeed = Backend.Current.Feeds.GetParentFeed(filter2.FeedId);
+                IFeedFilter pageFilter = Backend.Current.Feeds.GetFeedFilterByStream(page, AccessLevel.Read);
+                IFeed parentFeed = Backend.Current.Feeds.GetParentFeed(pageFilter.FeedId);
                 var feedEntityType = Backend.Current.Feeds.GetEntityType(feed.EntityTypeId);
                 var settings = Backend.Current.Settings.GetSettings();
                 bool isGroupFeed = feed.EntityTypeId == DatabaseConstants.EntityTypes.Group;
@@ -1152,10 +1152,10 @@ namespace Pulse.Web.UI.Controllers
                 throw new HttpException(404, "Resource Not Found");
             }
 
-            string linkedInProfileUrl = PulseConfiguration.Current.GetSettings().UserProfileUrl;
+            string userProfileUrl = PulseConfiguration.Current.GetSettings().UserProfileUrl;
             Account acct = Backend.Current.Feeds.GetStreamByFeed(feed) as Account;
 
-            if (string.IsNullOrWhiteSpace(linkedInProfileUrl))
+            if (string.IsNullOrWhiteSpace(userProfileUrl))
             {
                 ViewData["Account"] = acct;
                 ViewData["OrgChart"] = Backend.Current.Accounts.GetOrgChart(acct);
@@ -1165,13 +1165,13 @@ namespace Pulse.Web.UI.Controllers
             }
             else
             {
-                var linkedInLink = Backend.Current.Accounts.ListExternalSystemLinksForAccount(acct)
+                var externalLink = Backend.Current.Accounts.ListExternalSystemLinksForAccount(acct)
                                                            .Where(x => x.ExternalSystem == "AccountProvider/Name")
                                                            .FirstOrDefault();
 
-                if (linkedInLink != null)
+                if (externalLink != null)
                 {
-                    return Ajax.RedirectResult(string.Format(linkedInProfileUrl, linkedInLink.Key));
+                    return Ajax.RedirectResult(string.Format(userProfileUrl, externalLink.Key));
                 }
 
                 throw new HttpException(404, "Resource Not Found");
