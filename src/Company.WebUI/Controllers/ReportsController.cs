@@ -321,8 +321,8 @@ namespace Pulse.Web.UI.Controllers
             List<Activity> results = Backend.Current.Reports.GetMostLikedLinkShares(startDate, endDate);
             return getExport(results, new string[] { "Posted By", "Text", "Link URL", "Total Likes" }, "MostLikedLinkSharesExport", item =>
             {
-                ShareLinkActivity fa = (ShareLinkActivity)item;
-                return new object[] { fa.PostedBy.DisplayName, fa.Text, fa.LinkUrl, fa.TotalLikes };
+                ShareLinkActivity la = (ShareLinkActivity)item;
+                return new object[] { la.PostedBy.DisplayName, la.Text, la.LinkUrl, la.TotalLikes };
             });
         }
 
@@ -341,8 +341,8 @@ namespace Pulse.Web.UI.Controllers
             List<Activity> results = Backend.Current.Reports.GetMostCommentedLinkShares(startDate, endDate);
             return getExport(results, new string[] { "Posted By", "Text", "Link URL", "Total Comments" }, "MostCommentedLinkSharesExport", item =>
             {
-                ShareLinkActivity fa = (ShareLinkActivity)item;
-                return new object[] { fa.PostedBy.DisplayName, fa.Text, fa.LinkUrl, fa.TotalComments };
+                ShareLinkActivity la = (ShareLinkActivity)item;
+                return new object[] { la.PostedBy.DisplayName, la.Text, la.LinkUrl, la.TotalComments };
             });
         }
 

@@ -142,17 +142,17 @@ namespace Pulse.Web.UI.Controllers
             ViewData["GroupBy"] = groupBy;
             if ( !String.IsNullOrWhiteSpace(previousKey))
             {
-                notificationSet = Backend.Current.Activities.ListPreviousNotifications((NotificationFilter)Enum.Parse(typeof(NotificationFilter), (string)type ?? "all", true), previousKey, pageSize);
+                notificationSet = Backend.Current.Activities.ListPreviousNotifications((NotificationFilter)Enum.Parse(typeof(NotificationFilter), type ?? "all", true), previousKey, pageSize);
             }
             else if (!String.IsNullOrWhiteSpace(sinceKey))
             {
                 if (sinceKey == "new")
                 {
-                    notificationSet = Backend.Current.Activities.ListRecentNotifications((NotificationFilter)Enum.Parse(typeof(NotificationFilter), (string)type ?? "all", true), null, pageSize );
+                    notificationSet = Backend.Current.Activities.ListRecentNotifications((NotificationFilter)Enum.Parse(typeof(NotificationFilter), type ?? "all", true), null, pageSize );
                 }
                 else if (Backend.Current.Activities.HasNewNotifications(sinceKey) || versionKey != Utility.GetVersionHash())
                 {
-                    notificationSet = Backend.Current.Activities.ListRecentNotifications((NotificationFilter)Enum.Parse(typeof(NotificationFilter), (string)type ?? "all", true), null, pageSize);
+                    notificationSet = Backend.Current.Activities.ListRecentNotifications((NotificationFilter)Enum.Parse(typeof(NotificationFilter), type ?? "all", true), null, pageSize);
                 }
                 else
                 {
@@ -164,8 +164,7 @@ namespace Pulse.Web.UI.Controllers
                 throw new HttpException(304, "Not Modified");
             }
 
-            long unreadTotal = Backend.Current.Activities.GetUnreadNotificationCount();
-            ViewData["UnreadTotal"] = unreadTotal;
+            ViewData["UnreadTotal"] = Backend.Current.Activities.GetUnreadNotificationCount();
 
             if (notificationSet != null)
             {
@@ -399,13 +398,13 @@ namespace Pulse.Web.UI.Controllers
                     }
                     else if (view == ActivityView.ReadLater)
                     {
-                        var filter1 = Backend.Current.Feeds.GetFeedFilter(feed, FeedType.ReadLater);
-                        activitySet = Backend.Current.Activities.Cache.ListFeedActivities(filter1, filter, questionFilter, tFilter, skip);
+                        var readLaterFilter = Backend.Current.Feeds.GetFeedFilter(feed, FeedType.ReadLater);
+                        activitySet = Backend.Current.Activities.Cache.ListFeedActivities(readLaterFilter, filter, questionFilter, tFilter, skip);
                     }
                     else if (view == ActivityView.Timeline)
                     {
-                        var filter1 = Backend.Current.Feeds.GetFeedFilter(feed, FeedType.Primary);
-                        activitySet = Backend.Current.Activities.Cache.ListFeedActivities(filter1, filter, questionFilter, tFilter, skip);
+                        var primaryFilter = Backend.Current.Feeds.GetFeedFilter(feed, FeedType.Primary);
+                        activitySet = Backend.Current.Activities.Cache.ListFeedActivities(primaryFilter, filter, questionFilter, tFilter, skip);
                     }
                     else if (view == ActivityView.TopNews)
                     {
@@ -1092,15 +1091,15 @@ namespace Pulse.Web.UI.Controllers
             AccessLevel streamAccess;
             Utility.ResolveFeed(streamId, out stream, out streamAccess);
              
-            Activity comment;
-            IFeed commentStream;
-            AccessLevel commentStreamAccess;
+            Activity task;
+            IFeed taskStream;
+            AccessLevel taskStreamAccess;
             bool sharePointHostedExternal = !ControllerContext.IsChildAction;
 
             // hook into sharepoint one-time authentication check.
-            Utility.ResolveActivity(activityId, out comment, out commentStream, out commentStreamAccess, null, null, sharePointHostedExternal);
+            Utility.ResolveActivity(activityId, out task, out taskStream, out taskStreamAccess, null, null, sharePointHostedExternal);
 
-            if (stream.FeedId != commentStream.FeedId)
+            if (stream.FeedId != taskStream.FeedId)
             {
                 throw new HttpException(404, "Resource Not Found");
             }
@@ -1109,7 +1108,7 @@ namespace Pulse.Web.UI.Controllers
 
             ViewData["index"] = 0;
 
-            return View("Task", comment);
+            return View("Task", task);
         }
         
         public ActionResult Comments(Guid activityId, bool? hideActivityDelete = false, bool? showAll = false)
@@ -1221,16 +1220,14 @@ namespace Pulse.Web.UI.Controllers
                 var primaryFilter = Backend.Current.Feeds.GetPrimaryAccountFeedFilter((Account)activityStream);
                 ViewData["FeedId"] = primaryFilter.FeedFilterId;
                 lists = Backend.Current.Feeds.ListListFollowersForAccount((Account)activityStream);
-                IEnumerable<TreeNode<ListSummary>> trees = Backend.Current.Feeds.GetTreeNodes((Account)activityStream);
-                ViewData["ListTrees"] = trees;
+                ViewData["ListTrees"] = Backend.Current.Feeds.GetTreeNodes((Account)activityStream);
             }
             else if (activityStream is PageSummary)
             {
                 var primaryFilter = Backend.Current.Feeds.GetPrimaryPageFeedFilter((PageSummary)activityStream);
                 ViewData["FeedId"] = primaryFilter.FeedFilterId;
                 lists = Backend.Current.Feeds.ListListFollowersForPage(((PageSummary)activityStream).Id);
-                IEnumerable<TreeNode<ListSummary>> trees = Backend.Current.Feeds.GetTreeNodes((PageSummary)activityStream);
-                ViewData["ListTrees"] = trees;
+                ViewData["ListTrees"] = Backend.Current.Feeds.GetTreeNodes((PageSummary)activityStream);
             
             }
 
@@ -1260,8 +1257,7 @@ namespace Pulse.Web.UI.Controllers
                 var primaryFilter = Backend.Current.Feeds.GetPrimaryAccountFeedFilter((Account)activityStream);
                 ViewData["FeedId"] = primaryFilter.FeedFilterId;
                 lists = Backend.Current.Feeds.ListListFollowersForAccount((Account)activityStream);
-                IEnumerable<TreeNode<ListSummary>> trees = Backend.Current.Feeds.GetTreeNodes((Account)activityStream);
-                ViewData["ListTrees"] = trees;
+                ViewData["ListTrees"] = Backend.Current.Feeds.GetTreeNodes((Account)activityStream);
                
             }
             else if (activityStream is PageSummary)
@@ -1269,8 +1265,7 @@ namespace Pulse.Web.UI.Controllers
                 var primaryFilter = Backend.Current.Feeds.GetPrimaryPageFeedFilter((PageSummary)activityStream);
                 ViewData["FeedId"] = primaryFilter.FeedFilterId;
                 lists = Backend.Current.Feeds.ListListFollowersForPage(((PageSummary)activityStream).Id);
-                IEnumerable<TreeNode<ListSummary>> trees = Backend.Current.Feeds.GetTreeNodes((PageSummary)activityStream);
-                ViewData["ListTrees"] = trees;
+                ViewData["ListTrees"] = Backend.Current.Feeds.GetTreeNodes((PageSummary)activityStream);
             }
 
             if (lists != null)
@@ -1442,7 +1437,7 @@ namespace Pulse.Web.UI.Controllers
                 ViewData["Searches"] = list.Searches.Select(s => new SearchSubscription(Guid.Empty, s)).ToList();
             }
             else
-                throw new HttpException(404, ("Resource Not Found"));
+                throw new HttpException(404, "Resource Not Found");
 
             return View("Following");
         }

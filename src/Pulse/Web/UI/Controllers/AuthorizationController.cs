@@ -34,14 +34,14 @@ namespace Pulse.Web.UI.Controllers
 			}
 			else
 			{
-				string AccessToken = "";
+				string accessToken = "";
 
 				var state = Request["state"];
 				Guid clientId;
 				Guid.TryParse(Request["client_id"], out clientId);
 				new OAuthHandler().ValidateAuthorization(new AuthorizationRequest { client_id = clientId, redirect_uri = Request["redirect_uri"] });
 				
-				return Redirect(Request["redirect_uri"] + "#access_token=" + HttpUtility.UrlEncode(AccessToken) + "&state=" + HttpUtility.UrlEncode(state));
+				return Redirect(Request["redirect_uri"] + "#access_token=" + HttpUtility.UrlEncode(accessToken) + "&state=" + HttpUtility.UrlEncode(state));
 			}
 		}
 	}

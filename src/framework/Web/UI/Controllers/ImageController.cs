@@ -42,12 +42,12 @@ namespace Pulse.Web.UI.Controllers
             }
             else
             {
-               id = new Guid((string)Request["fileId"]);
+               id = new Guid(Request["fileId"]);
 
-               Backend.Current.Activities.UpdateFile(id, new Guid((string)Request["activityId"]), Path.GetFileName(Request.Files[0].FileName), Request.Files[0].ContentType, Request.Files[0].InputStream);
+               Backend.Current.Activities.UpdateFile(id, new Guid(Request["activityId"]), Path.GetFileName(Request.Files[0].FileName), Request.Files[0].ContentType, Request.Files[0].InputStream);
 
-               Activity activity = Backend.Current.Activities.Cache.GetActivity(new Guid((string)Request["activityId"]));
-               Pulse.Data.FeedRow feed = Backend.Current.Database.GetFeed(activity.To.FeedId, default(bool?));
+               Activity activity = Backend.Current.Activities.Cache.GetActivity(new Guid(Request["activityId"]));
+               Pulse.Data.FeedRow feed = Backend.Current.Database.GetFeed(activity.To.FeedId, null);
 
                if (feed.EntityTypeId == DatabaseConstants.EntityTypes.User)
                {
@@ -92,7 +92,7 @@ namespace Pulse.Web.UI.Controllers
             }
             else
             {
-                id = new Guid((string)Request["videoId"]);
+                id = new Guid(Request["videoId"]);
             }
             return Content("{ \"videoId\": \"" + id + "\", \"fileType\": \"" + getFileType(Request.Files[0].ContentType) + "\", \"fileName\": \"" + HttpUtility.HtmlEncode(Path.GetFileName(Request.Files[0].FileName)) + "\" }");
         }
@@ -119,9 +119,9 @@ namespace Pulse.Web.UI.Controllers
                 }
             }
 
-            VideoRow image = Backend.Current.Feeds.GetVideo(new Guid(id), start, end, null);
+            VideoRow video = Backend.Current.Feeds.GetVideo(new Guid(id), start, end, null);
 
-            return new PartialActionResult(image.ContentType, image.ContentLength.Value, image.Id.ToString(), image.Data, start, end);
+            return new PartialActionResult(video.ContentType, video.ContentLength.Value, video.Id.ToString(), video.Data, start, end);
         }
 
         /// <summary>
@@ -139,14 +139,14 @@ namespace Pulse.Web.UI.Controllers
                     {
                         g.DrawImage(source, new System.Drawing.Rectangle(0, 0, w, h), bounds, System.Drawing.GraphicsUnit.Pixel);
                     }
-                    Account account = Backend.Current.Accounts.GetAccount(streamId, default(bool?));
+                    Account account = Backend.Current.Accounts.GetAccount(streamId, null);
                     if (account != null)
                     {
                         Backend.Current.Feeds.SetAccountAvatar(croppedImage, streamId);
                     }
                     else
                     {
-                        var page = Backend.Current.Feeds.GetPage(streamId, default(bool?));
+                        var page = Backend.Current.Feeds.GetPage(streamId, null);
                         if (page != null)
                         {
                             Backend.Current.Feeds.SetPageAvatar(croppedImage, streamId);
@@ -188,10 +188,10 @@ namespace Pulse.Web.UI.Controllers
                 throw new System.InvalidOperationException();
             }
 
-            int eDiffX = x + w > width ? width - x : w;
-            int eDiffY = y + h > height ? height - y : h;
+            int cropWidth = x + w > width ? width - x : w;
+            int cropHeight = y + h > height ? height - y : h;
 
-            int dim = Math.Min(eDiffX, eDiffY);
+            int dim = Math.Min(cropWidth, cropHeight);
 
             return new System.Drawing.Rectangle(x, y, dim, dim);
         }
