@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import without using anything from them.
+// Namespaces that some files import without using anything from them.
 namespace Pulse.Backend.Entities { }
 namespace Pulse.Feeds { }
 namespace Pulse.IO { }

@@ -8,7 +8,7 @@ using Pulse.Data;
 namespace Pulse.Backend
 {
     /// <summary>
-    /// The directories of people and systems, follower stats, org charts and what the settings of an account show.
+    /// The directories of people and systems, org charts and what the settings of an account show.
     /// </summary>
     public partial class AccountService
     {

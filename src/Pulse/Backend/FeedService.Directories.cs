@@ -7,7 +7,7 @@ using Pulse.Data;
 namespace Pulse.Backend
 {
     /// <summary>
-    /// The directories of groups and tags, follower stats, and what the settings of a stream show.
+    /// The directories of groups and tags, and what the settings of a stream show.
     /// </summary>
     public partial class FeedService
     {

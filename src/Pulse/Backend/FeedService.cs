@@ -23,19 +23,19 @@ namespace Pulse.Backend
         }
 
         /// <summary>
-        /// SQL: the FeedAccess rows of the account in parameter @p{account}, given to itself, to all users or to its groups.
+        /// SQL: the FeedAccess rows of the account in parameter @p{accountParameter}, given to itself, to all users or to its groups.
         /// </summary>
-        internal static string AccessOf(int account)
+        internal static string AccessOf(int accountParameter)
         {
-            return string.Format("(PrincipalId IN (@p{0}, '{1}') OR PrincipalId IN (SELECT GroupId FROM GroupMember WHERE AccountId = @p{0}))", account, DatabaseConstants.GroupIds.AllUsers);
+            return string.Format("(PrincipalId IN (@p{0}, '{1}') OR PrincipalId IN (SELECT GroupId FROM GroupMember WHERE AccountId = @p{0}))", accountParameter, DatabaseConstants.GroupIds.AllUsers);
         }
 
         /// <summary>
-        /// SQL: the feeds that the account in parameter @p{account} reaches at the level or better.
+        /// SQL: the feeds that the account in parameter @p{accountParameter} reaches at the level or better.
         /// </summary>
-        internal static string ReachableFeeds(int account, AccessLevel level)
+        internal static string ReachableFeeds(int accountParameter, AccessLevel level)
         {
-            return "SELECT FeedId FROM FeedAccess WHERE AccessLevel <= " + (int)level + " AND " + AccessOf(account);
+            return "SELECT FeedId FROM FeedAccess WHERE AccessLevel <= " + (int)level + " AND " + AccessOf(accountParameter);
         }
 
         public Page GetPage(Guid pageId, bool? x = null)
@@ -66,7 +66,7 @@ namespace Pulse.Backend
         }
         public IHasFeed GetStream(Guid id, AccessLevel accessLevel)
         {
-            var stream = (IHasFeed)Pulse.Web.Backend.Current.Accounts.GetAccount(id) ?? (IHasFeed)GetPage(id) ?? GetList(id);
+            var stream = Pulse.Web.Backend.Current.Accounts.GetAccount(id) ?? (IHasFeed)GetPage(id) ?? GetList(id);
             if (stream == null)
                 throw new NotFoundPulseException();
             return stream;
@@ -79,7 +79,7 @@ namespace Pulse.Backend
                 return Pulse.Web.Backend.Current.Accounts.GetAccountByFeed(feed.FeedId);
             if (feed.EntityTypeId == DatabaseConstants.EntityTypes.Tag)
                 return findList("WHERE FeedId = @p0", feed.FeedId);
-            return (IHasFeed)findPage("WHERE FeedId = @p0", feed.FeedId) ?? (IHasFeed)feed;
+            return findPage("WHERE FeedId = @p0", feed.FeedId) ?? (IHasFeed)feed;
         }
         public IHasFeed GetStreamByFeed(Guid feedId)
         {

@@ -33,13 +33,13 @@ namespace Pulse.Backend
             return database.Query("SELECT TimeUtc, EventType, EventId, Source, Message FROM Log"
                     + " WHERE (@p0 IS NULL OR instr(lower(Message), lower(@p0)) > 0) AND (@p1 IS NULL OR EventType = @p1)"
                     + " ORDER BY Id DESC LIMIT @p2 OFFSET @p3",
-                x => new LogEntry
+                reader => new LogEntry
                 {
-                    TimeUtc = DateTime.Parse(x.GetString(0), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind),
-                    EventType = (TraceEventType)x.GetInt32(1),
-                    EventId = x.GetInt32(2),
-                    Source = x.GetString(3),
-                    Message = x.GetString(4)
+                    TimeUtc = DateTime.Parse(reader.GetString(0), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind),
+                    EventType = (TraceEventType)reader.GetInt32(1),
+                    EventId = reader.GetInt32(2),
+                    Source = reader.GetString(3),
+                    Message = reader.GetString(4)
                 },
                 string.IsNullOrEmpty(phrase) ? null : phrase, eventType, pageLength, (page ?? 0) * pageLength);
         }

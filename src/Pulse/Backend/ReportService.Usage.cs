@@ -109,8 +109,8 @@ namespace Pulse.Backend
             demandAdministrator();
             var words = database.Query("SELECT a.PostedUtc, a.Text FROM Activity a WHERE a.Text IS NOT NULL AND " + inRange,
                 reader => new { Day = reader.GetDateTime(0).Date, Text = reader.GetString(1) }, start.Date, end.Date.AddDays(1))
-                .SelectMany(text => Regex.Split(text.Text.ToLowerInvariant(), @"[^\p{L}\p{N}']+").Where(word => word.Length > 2 && !stopWords.Contains(" " + word + " "))
-                    .Select(word => new WordStatistic { Period = text.Day, Word = word }));
+                .SelectMany(post => Regex.Split(post.Text.ToLowerInvariant(), @"[^\p{L}\p{N}']+").Where(word => word.Length > 2 && !stopWords.Contains(" " + word + " "))
+                    .Select(word => new WordStatistic { Period = post.Day, Word = word }));
             return words.GroupBy(word => word.Period).OrderBy(day => day.Key)
                 .SelectMany(day => day.GroupBy(word => word.Word).OrderByDescending(word => word.Count()).ThenBy(word => word.Key).Take(top).Select(word => word.First()))
                 .ToList();
@@ -169,11 +169,11 @@ namespace Pulse.Backend
                 start.Date, end.Date.AddDays(1), type);
         }
 
-        private static List<Activity> activities(string type, string count, DateTime start, DateTime end)
+        private static List<Activity> activities(string typeTest, string countColumn, DateTime start, DateTime end)
         {
             demandAdministrator();
-            return Pulse.Web.Backend.Current.Activities.Cache.ListReportActivities("a.ParentId IS NULL AND a.Type " + type + " AND " + count + " > 0 AND " + inRange,
-                count + " DESC, a.PostedUtc DESC LIMIT " + top, start.Date, end.Date.AddDays(1));
+            return Pulse.Web.Backend.Current.Activities.Cache.ListReportActivities("a.ParentId IS NULL AND a.Type " + typeTest + " AND " + countColumn + " > 0 AND " + inRange,
+                countColumn + " DESC, a.PostedUtc DESC LIMIT " + top, start.Date, end.Date.AddDays(1));
         }
 
         private static AccountActivityStatistic statistic(string name, int count, DateTime period)
