@@ -512,10 +512,7 @@ namespace Pulse.Web.UI.Controllers {
 				// Find the account
 				var account = Backend.Current.Accounts.GetLinkedAccount("AccountProvider/Id", info.Id,
 					DatabaseConstants.AuthenticationProviders.Any);
-				if (account == null) {
-					return Redirect("~/E/NoAccount");
-				}
-				if (account.Disabled) {
+				if (account == null || account.Disabled) {
 					return Redirect("~/E/NoAccount");
 				}
 
